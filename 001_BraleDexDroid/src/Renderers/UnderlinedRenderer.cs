@@ -1,0 +1,30 @@
+using Android.Content;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Widget;
+using BraleDex.Droid.Renderers;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+
+[assembly: ExportRenderer(typeof(BraleDex.Views.Common.Underlined), typeof(UnderlinedRenderer))]
+namespace BraleDex.Droid.Renderers
+{
+    /// <summary>
+    /// Customizations for the Label control
+    /// </summary>
+    public class UnderlinedRenderer : LabelRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Label> e)
+        {
+            base.OnElementChanged(e);
+
+            // Labels whose IsUnderlined is false keep their default paint flags.
+            if (Control != null && Element != null && ((Views.Common.Underlined)Element).IsUnderlined)
+            {
+                // This assignment replaces all other paint flags rather than adding underline to
+                // them.
+                Control.PaintFlags = PaintFlags.UnderlineText;
+            }
+        }
+    }
+}

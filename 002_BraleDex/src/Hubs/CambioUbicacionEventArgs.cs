@@ -1,0 +1,5 @@
+using BraleDex.Entities;
+
+namespace BraleDex.Hubs
+{
+}

@@ -1,0 +1,9 @@
+namespace BraleDex.ViewModel
+{
+    public class BusquedaDireccionViewModel : VellaroViewModelBase
+    {
+        public BusquedaDireccionViewModel()
+        {
+        }
+    }
+}
