@@ -5,8 +5,8 @@ namespace BraleDex.Helpers
 {
 	public class MetodoPagoTemplateSelector:DataTemplateSelector
 	{
-		public DataTemplateSelector TarjetaDataTemplate { get; set; }
-		public DataTemplateSelector PaypalDataTemplate { get; set; }
+		public DataTemplate TarjetaDataTemplate { get; set; }
+		public DataTemplate PaypalDataTemplate { get; set; }
 		protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
 		{
 			// Any item that is not a MetodoPago throws here.

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Threading;
 using BraleDex.Entities;
 using BraleDex.Models;
 using System;

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Threading;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using BraleDex.Entities;

@@ -1,5 +1,4 @@
 using GalaSoft.MvvmLight.Command;
-using GalaSoft.MvvmLight.Threading;
 using Plugin.Badge;
 using Plugin.VersionTracking;
 using BraleDex.Entities;

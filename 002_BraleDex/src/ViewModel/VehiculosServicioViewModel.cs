@@ -12,7 +12,18 @@ namespace BraleDex.ViewModel
     public class VehiculosServicioViewModel : VellaroViewModelBase
     {
         private List<UbicacionTransporte> transportes;
+        private bool _close;
         public INavigation Navigation { get; set; }
+
+        public bool Close
+        {
+            get => _close;
+            set
+            {
+                _close = value;
+                RaisePropertyChanged("Close");
+            }
+        }
 
         public List<UbicacionTransporte> Transportes
         {

@@ -15,6 +15,14 @@ namespace BraleDex.Views
         private HistoricoViajesViewModel _vm;
         private bool _cancelado = false;
 
+        /// <summary>
+        /// InitializeComponent builds the controls declared in this page's XAML.
+        /// </summary>
+        public HistoricoViajePage()
+        {
+            InitializeComponent();
+        }
+
         public HistoricoViajePage(long id)
         {
             this.InitializeComponent();

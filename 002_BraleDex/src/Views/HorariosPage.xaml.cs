@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Resources;
 using BraleDex.Helpers;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 
 namespace BraleDex.Views

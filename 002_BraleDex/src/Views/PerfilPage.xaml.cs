@@ -4,7 +4,6 @@ using System.Text;
 using Newtonsoft.Json;
 using BraleDex.Helpers;
 using BraleDex.Models;
-using BraleDex.Utils;
 using BraleDex.ViewModel;
 using Xamarin.Forms;
 

@@ -102,7 +102,7 @@ namespace BraleDex.Views
             map.MapStyle = Xamarin.Forms.GoogleMaps.MapStyle.FromJson(json);
         }
 
-        async void CarouselViewControl_PositionSelected(object sender, CarouselView.FormsPlugin.Abstractions.PositionSelectedEventArgs e)
+        async void CarouselViewControl_PositionSelected(object sender, global::CarouselView.FormsPlugin.Abstractions.PositionSelectedEventArgs e)
         {
             // Clearing first keeps only the newly selected route's pins and path on the map when
             // the rider swipes between cards.

@@ -1,12 +1,7 @@
 using System;
 using System.ComponentModel;
-using BraleDex.Clients;
 using BraleDex.Entities;
-using BraleDex.Entities.Login;
-using BraleDex.Entities.Response;
-using BraleDex.Entities.SubscriptionCustomer;
 using BraleDex.Helpers;
-using BraleDex.Repositories;
 using BraleDex.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

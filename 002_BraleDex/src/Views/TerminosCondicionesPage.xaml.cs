@@ -1,7 +1,5 @@
 using System;
-using GradientButtonLib;
 using BraleDex.Entities;
-using BraleDex.Helpers.Localize;
 using BraleDex.Views.Common;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,7 +1,6 @@
 using BraleDex.Entities;
 using BraleDex.Helpers;
 using BraleDex.Hubs;
-using BraleDex.Services;
 using BraleDex.ViewModel;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using BraleDex.Utils;
 using BraleDex.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

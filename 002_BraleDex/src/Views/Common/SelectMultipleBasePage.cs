@@ -202,7 +202,7 @@ namespace BraleDex.Views.Common
                 };
                 var infoIcon = new FontAwesomeIcon
                 {
-                    Text = Icon.FAInfoCircle,
+                    Text = Shared.Icon.FAInfoCircle,
                     FontFamily = "FontAwesome",
                     FontSize = 20,
                     VerticalTextAlignment = TextAlignment.Center,
