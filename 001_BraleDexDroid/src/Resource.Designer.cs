@@ -1165,6 +1165,11 @@ namespace BraleDex.Droid
 			// aapt resource value: 0x7f070187
 			public const int ver = 2131165575;
 			
+			// Used by the notification services; missing from this stale designer, so new ids.
+			public const int ic_notification = 2131165576;
+			
+			public const int ic_notification2 = 2131165577;
+			
 			static Drawable()
 			{
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();

@@ -1,0 +1,105 @@
+// Stand-in for the Xamarin.Firebase.Iid, Xamarin.Firebase.Messaging and Xamarin.Azure.NotificationHubs
+// bindings. Firebase here is the stand-in device: it hands out a token per install run and
+// delivers the data messages the device's `push` command sends. The notification hub keeps its
+// registrations in memory.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.OS;
+
+namespace Firebase.Iid
+{
+    public abstract class FirebaseInstanceIdService : Service
+    {
+        public override IBinder OnBind(Intent intent)
+        {
+            return null;
+        }
+
+        public virtual void OnTokenRefresh()
+        {
+        }
+    }
+
+    public sealed class FirebaseInstanceId : Java.Lang.Object
+    {
+        public static FirebaseInstanceId Instance { get; } = new FirebaseInstanceId();
+
+        public string Token { get; } = Guid.NewGuid().ToString("N");
+    }
+}
+
+namespace Firebase.Messaging
+{
+    public abstract class FirebaseMessagingService : Service
+    {
+        public override IBinder OnBind(Intent intent)
+        {
+            return null;
+        }
+
+        public virtual void OnMessageReceived(RemoteMessage message)
+        {
+        }
+    }
+
+    public sealed class RemoteMessage : Java.Lang.Object
+    {
+        public RemoteMessage(IDictionary<string, string> data)
+        {
+            Data = new Dictionary<string, string>(data);
+        }
+
+        public IDictionary<string, string> Data { get; }
+    }
+}
+
+namespace WindowsAzure.Messaging
+{
+    public class Registration : Java.Lang.Object
+    {
+        internal Registration(string pnsHandle)
+        {
+            PNSHandle = pnsHandle;
+        }
+
+        public string RegistrationId { get; } = Guid.NewGuid().ToString();
+        public string PNSHandle { get; }
+    }
+
+    public class NotificationHub : Java.Lang.Object
+    {
+        static readonly Dictionary<string, List<Registration>> s_hubs = new Dictionary<string, List<Registration>>();
+        readonly List<Registration> _registrations;
+
+        public NotificationHub(string notificationHubPath, string connectionString, Context context)
+        {
+            lock (s_hubs)
+            {
+                if (!s_hubs.TryGetValue(notificationHubPath, out _registrations))
+                {
+                    s_hubs[notificationHubPath] = _registrations = new List<Registration>();
+                }
+            }
+        }
+
+        public void UnregisterAll(string pnsHandle)
+        {
+            lock (s_hubs)
+            {
+                _registrations.RemoveAll(r => r.PNSHandle == pnsHandle);
+            }
+        }
+
+        public Registration Register(string pnsHandle, params string[] tags)
+        {
+            var registration = new Registration(pnsHandle);
+            lock (s_hubs)
+            {
+                _registrations.Add(registration);
+            }
+            return registration;
+        }
+    }
+}
