@@ -135,6 +135,27 @@ namespace Xamarin.Forms.Platform.Android
             return new[] { element }.Concat(Children(element).SelectMany(Descendants));
         }
 
+        static readonly ConditionalWeakTable<ListView, Dictionary<object, Cell>> s_rows = new ConditionalWeakTable<ListView, Dictionary<object, Cell>>();
+
+        /// <summary>
+        /// A list's rows, one cell an item, kept while the item stays: a recycling list builds a
+        /// new cell at each look, and Android keeps the one it shows.
+        /// </summary>
+        static IEnumerable<Cell> Rows(ListView list)
+        {
+            var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            var kept = s_rows.GetOrCreateValue(list);
+            var rows = new Dictionary<object, Cell>();
+            var index = 0;
+            foreach (var item in list.ItemsSource ?? Enumerable.Empty<object>())
+            {
+                rows[item] = kept.TryGetValue(item, out var cell) ? cell : ((TemplatedItemsList<ItemsView<Cell>, Cell>)templated).CreateContent(index, item);
+                index++;
+            }
+            s_rows.AddOrUpdate(list, rows);
+            return rows.Values;
+        }
+
         /// <summary>
         /// The element's children; a list's are its rows (created as the list shows them) after
         /// its header and footer, a cell's is its view.
@@ -144,7 +165,7 @@ namespace Xamarin.Forms.Platform.Android
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is ListView list)
             {
-                children = children.Concat(((ITemplatedItemsView<Cell>)list).TemplatedItems).Distinct();
+                children = children.Concat(Rows(list)).Distinct();
             }
             else if (element is ViewCell cell && cell.View != null)
             {

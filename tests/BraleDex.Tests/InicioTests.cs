@@ -24,7 +24,7 @@ namespace BraleDex.Tests
             var home = LaunchFresh(out var phone, out var settings);
             try
             {
-                Assert.DoesNotContain("CRASH", phone.Execute("tap " + Number(home, "Ingresa")));
+                Assert.DoesNotContain("CRASH", phone.Execute("tap " + Pantalla.Numero(home, "Ingresa")));
 
                 Assert.IsType<LoginPage>(Platform.Current.VisiblePage);
                 var login = phone.Execute("show");
@@ -44,7 +44,7 @@ namespace BraleDex.Tests
             var home = LaunchFresh(out var phone, out var settings);
             try
             {
-                Assert.DoesNotContain("CRASH", phone.Execute("tap " + Number(home, "Regístrate")));
+                Assert.DoesNotContain("CRASH", phone.Execute("tap " + Pantalla.Numero(home, "Regístrate")));
 
                 Assert.IsType<SignUpPage>(Platform.Current.VisiblePage);
                 Assert.StartsWith("SignUpPage", phone.Execute("show"));
@@ -71,15 +71,6 @@ namespace BraleDex.Tests
             Assert.StartsWith("HomePage", home);
             Assert.DoesNotContain("CRASH", home);
             return home;
-        }
-
-        /// <summary>
-        /// The number `show` gives the control whose text contains the given text.
-        /// </summary>
-        static string Number(string screen, string text)
-        {
-            var line = screen.Split('\n').Single(l => l.StartsWith("[") && l.Contains(text));
-            return line.Substring(1, line.IndexOf(']') - 1);
         }
     }
 }
