@@ -2,6 +2,7 @@
 // Android.Widget, Android.Text and Android.Webkit. Nothing is drawn: views keep what they are
 // given as plain properties, and drawing calls only record what they need to return.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using Android.Content;
@@ -73,8 +74,14 @@ namespace Android.Graphics
 
     public class Path : Java.Lang.Object
     {
+        /// <summary>
+        /// No Android counterpart: the last circle added (centre x, y and radius).
+        /// </summary>
+        public (float X, float Y, float Radius)? Circle { get; private set; }
+
         public void AddCircle(float x, float y, float radius, Direction dir)
         {
+            Circle = (x, y, radius);
         }
 
         public sealed class Direction : Java.Lang.Object
@@ -83,9 +90,15 @@ namespace Android.Graphics
         }
     }
 
+    /// <summary>
+    /// Records the clip and the paths drawn on it (no Android counterpart for the records).
+    /// </summary>
     public class Canvas : Java.Lang.Object
     {
         int _saveCount = 1;
+
+        public Path Clip { get; private set; }
+        public List<(Path Path, Paint Paint)> Drawn { get; } = new List<(Path, Paint)>();
 
         public int Save()
         {
@@ -94,6 +107,7 @@ namespace Android.Graphics
 
         public bool ClipPath(Path path)
         {
+            Clip = path;
             return true;
         }
 
@@ -104,6 +118,7 @@ namespace Android.Graphics
 
         public void DrawPath(Path path, Paint paint)
         {
+            Drawn.Add((path, paint));
         }
     }
 
@@ -246,6 +261,10 @@ namespace Android.Views
         {
         }
 
+        public virtual void Draw(Canvas canvas)
+        {
+        }
+
         public class LayoutChangeEventArgs : EventArgs
         {
         }
@@ -253,13 +272,36 @@ namespace Android.Views
 
     public class ViewGroup : View
     {
+        readonly List<View> _children = new List<View>();
+
         public ViewGroup(Context context) : base(context)
         {
         }
 
+        public int ChildCount => _children.Count;
+
+        public View GetChildAt(int index) => index < _children.Count ? _children[index] : null;
+
+        public void AddView(View child)
+        {
+            _children.Add(child);
+        }
+
+        /// <summary>
+        /// Draws each child through DrawChild, as Android's dispatchDraw does.
+        /// </summary>
+        public override void Draw(Canvas canvas)
+        {
+            foreach (var child in _children)
+            {
+                DrawChild(canvas, child, 0);
+            }
+        }
+
         protected virtual bool DrawChild(Canvas canvas, View child, long drawingTime)
         {
-            return false;
+            child.Draw(canvas);
+            return true;
         }
     }
 }

@@ -103,6 +103,7 @@ namespace Xamarin.Forms.Platform.Android
         protected void SetNativeControl(TNativeView control)
         {
             Control = control;
+            AddView(control);
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
@@ -259,9 +260,12 @@ namespace Xamarin.Forms.Platform.Android
             return Task.FromException<Stream>(new NotSupportedException("Images are not drawn on the stand-in device."));
         }
 
+        /// <summary>
+        /// UriImageSource makes its cache folder here as soon as a page binds an image URL.
+        /// </summary>
         public IIsolatedStorageFile GetUserStoreForApplication()
         {
-            throw new NotSupportedException("Images are not cached on the stand-in device.");
+            return new TempStore();
         }
 
         public void OpenUriAction(Uri uri)
@@ -300,6 +304,27 @@ namespace Xamarin.Forms.Platform.Android
         {
             return new SizeRequest(Size.Zero);
         }
+    }
+
+    /// <summary>
+    /// The app's storage, in a folder under the temp folder.
+    /// </summary>
+    sealed class TempStore : IIsolatedStorageFile
+    {
+        static readonly string Root = Path.Combine(Path.GetTempPath(), "braledex-store");
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Path.Combine(Root, path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Path.Combine(Root, path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Path.Combine(Root, path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTime(Path.Combine(Root, path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.Read);
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(Path.Combine(Root, path), mode, access, share));
     }
 
     /// <summary>

@@ -6,6 +6,7 @@
 // the device answers them.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -28,6 +29,37 @@ namespace Xamarin.Forms.Platform.Android
         {
             UiThread.AfterEach = () => Current?.Refresh();
             UiThread.Crashed = ex => Say("CRASH: " + ex);
+            DiagnosticListener.AllListeners.Subscribe(new Red());
+        }
+
+        static int s_requests;
+        static long s_lastResponse;
+
+        /// <summary>
+        /// Counts the app's HTTP requests in flight, so the phone waits for an answer the app
+        /// awaits outside any UI handler (e.g. a view model loading its page's data).
+        /// </summary>
+        sealed class Red : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+        {
+            public void OnNext(DiagnosticListener listener)
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                    listener.Subscribe(this);
+            }
+
+            public void OnNext(KeyValuePair<string, object> e)
+            {
+                if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                    Interlocked.Increment(ref s_requests);
+                else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                {
+                    s_lastResponse = Environment.TickCount64;
+                    Interlocked.Decrement(ref s_requests);
+                }
+            }
+
+            public void OnCompleted() { }
+            public void OnError(Exception error) { }
         }
 
         Platform(Application application)
@@ -118,8 +150,8 @@ namespace Xamarin.Forms.Platform.Android
             var start = Environment.TickCount64;
             while (Environment.TickCount64 - start < maxMilliseconds)
             {
-                var busy = UiThread.Busy || AndroidTicker.Running || (UiThread.PendingAsync > 0 && OpenDialog == null);
-                if (!busy && Environment.TickCount64 - UiThread.LastActivity >= 50)
+                var busy = UiThread.Busy || AndroidTicker.Running || s_requests > 0 || (UiThread.PendingAsync > 0 && OpenDialog == null);
+                if (!busy && Environment.TickCount64 - Math.Max(UiThread.LastActivity, s_lastResponse) >= 50)
                 {
                     return;
                 }
@@ -165,7 +197,8 @@ namespace Xamarin.Forms.Platform.Android
             IEnumerable<Element> children = ((IElementController)element).LogicalChildren;
             if (element is ListView list)
             {
-                children = children.Concat(Rows(list)).Distinct();
+                var templated = (IListViewController)list;
+                children = children.Concat(new[] { templated.HeaderElement, templated.FooterElement }.Where(h => h != null)).Concat(Rows(list)).Distinct();
             }
             else if (element is ViewCell cell && cell.View != null)
             {
@@ -262,6 +295,14 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Render(page);
             }
+            // The top page fills the screen, as the activity lays it out; its views then take
+            // their sizes.
+            var screen = Device.Info.ScaledScreenSize;
+            if (Environment.GetEnvironmentVariable("I10_NOLAYOUT") == null && Page != null && Page.Bounds.Size != screen)
+            {
+                Page.Layout(new Rectangle(Point.Zero, screen));
+                _shown.ForEach(Render);
+            }
         }
 
         static IEnumerable<Element> Content(Element element)
@@ -296,8 +337,14 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var element in Content(page).OfType<VisualElement>())
             {
                 element.IsPlatformEnabled = true;
-                if (s_renderers.TryGetValue(element, out _))
+                int width = (int)(Math.Max(0, element.Width) * Device.Info.ScalingFactor), height = (int)(Math.Max(0, element.Height) * Device.Info.ScalingFactor);
+                if (s_renderers.TryGetValue(element, out var shown))
                 {
+                    // A view whose element changed size is laid out again, in pixels.
+                    if (shown != null && (shown.View.Width != width || shown.View.Height != height))
+                    {
+                        shown.View.Layout(0, 0, width, height);
+                    }
                     continue;
                 }
                 var type = Registrar.Registered.GetHandlerType(element.GetType());
@@ -309,8 +356,16 @@ namespace Xamarin.Forms.Platform.Android
                 var renderer = (IVisualElementRenderer)Activator.CreateInstance(type);
                 s_renderers.Add(element, renderer);
                 renderer.SetElement(element);
-                renderer.View.Layout(0, 0, (int)Math.Max(0, element.Width), (int)Math.Max(0, element.Height));
+                renderer.View.Layout(0, 0, width, height);
             }
+        }
+
+        /// <summary>
+        /// The renderer the element got when it showed, or null.
+        /// </summary>
+        public static IVisualElementRenderer RendererOf(Element element)
+        {
+            return element != null && s_renderers.TryGetValue(element, out var renderer) ? renderer : null;
         }
 
         public Task PushModalAsync(Page modal)

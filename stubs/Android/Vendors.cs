@@ -59,13 +59,15 @@ namespace WindowsAzure.Messaging
 {
     public class Registration : Java.Lang.Object
     {
-        internal Registration(string pnsHandle)
+        internal Registration(string pnsHandle, string[] tags)
         {
             PNSHandle = pnsHandle;
+            Tags = tags;
         }
 
         public string RegistrationId { get; } = Guid.NewGuid().ToString();
         public string PNSHandle { get; }
+        public ICollection<string> Tags { get; }
     }
 
     public class NotificationHub : Java.Lang.Object
@@ -92,9 +94,20 @@ namespace WindowsAzure.Messaging
             }
         }
 
+        /// <summary>
+        /// No Android counterpart: the registrations a hub holds, as its back end lists them.
+        /// </summary>
+        public static IReadOnlyList<Registration> Registrations(string notificationHubPath)
+        {
+            lock (s_hubs)
+            {
+                return s_hubs.TryGetValue(notificationHubPath, out var list) ? list.ToArray() : new Registration[0];
+            }
+        }
+
         public Registration Register(string pnsHandle, params string[] tags)
         {
-            var registration = new Registration(pnsHandle);
+            var registration = new Registration(pnsHandle, tags);
             lock (s_hubs)
             {
                 _registrations.Add(registration);

@@ -15,6 +15,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Platform.Android;
 using Application = Android.App.Application;
+using Carousel = global::CarouselView.FormsPlugin.Abstractions.CarouselViewControl;
+using GoogleMap = Xamarin.Forms.GoogleMaps.Map;
+using MapPosition = Xamarin.Forms.GoogleMaps.Position;
 
 namespace StandInDevice
 {
@@ -220,8 +223,11 @@ namespace StandInDevice
                 Write("(no page)");
                 return;
             }
-            Write(page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? string.Empty : " \"" + page.Title + "\""));
             var controls = Controls();
+            // The typefaces renderers gave the listed labels, once for the page.
+            var fonts = controls.Select(c => (Native(c) as Android.Widget.TextView)?.Typeface?.Name).Where(f => f != null).Distinct().ToList();
+            Write(page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? string.Empty : " \"" + page.Title + "\"")
+                + (fonts.Count == 0 ? string.Empty : " {labels in " + string.Join(", ", fonts) + "}"));
             for (var i = 0; i < controls.Count; i++)
             {
                 Write("[" + (i + 1) + "] " + Describe(controls[i]));
@@ -260,11 +266,13 @@ namespace StandInDevice
                     continue;
                 }
                 var tappable = IsTappable(child);
-                if (tappable || child is InputView || child is Picker || child is DatePicker || child is TimePicker
+                if (tappable || child is InputView || child is Picker || child is DatePicker || child is TimePicker || child is Stepper || child is GoogleMap || child is Carousel || child is WebView
                     || (!folded && child is Label && !string.IsNullOrEmpty(Text(child))))
                 {
                     controls.Add(child);
                 }
+                // A row's context actions (a long press on Android) follow the row.
+                controls.AddRange((child as Cell)?.ContextActions ?? new List<MenuItem>());
                 Walk(child, folded || tappable, controls);
             }
         }
@@ -302,6 +310,9 @@ namespace StandInDevice
                 case DatePicker date:
                     value = date.Date.ToString(date.Format);
                     break;
+                case Stepper stepper:
+                    value = stepper.Value + " (" + stepper.Minimum + " to " + stepper.Maximum + ")";
+                    break;
                 case TimePicker time:
                     value = DateTime.Today.Add(time.Time).ToString(time.Format);
                     break;
@@ -311,8 +322,19 @@ namespace StandInDevice
                 case CheckBox box:
                     value = box.IsChecked ? "checked" : "unchecked";
                     break;
+                case GoogleMap map:
+                    value = DescribeMap(map);
+                    break;
+                case Carousel carousel:
+                    var cards = carousel.ItemsSource?.Cast<object>().Count() ?? 0;
+                    value = cards == 0 ? "no cards" : "card " + (carousel.Position + 1) + " of " + cards;
+                    break;
                 case TextCell cell:
                     value = cell.Text + (string.IsNullOrEmpty(cell.Detail) ? string.Empty : " / " + cell.Detail);
+                    break;
+                case WebView web:
+                    // The stand-in web view loads nothing: no outside address is called.
+                    value = ((web.Source as UrlWebViewSource)?.Url ?? "no address") + " (not loaded)";
                     break;
                 default:
                     value = Text(e);
@@ -326,12 +348,55 @@ namespace StandInDevice
                         var images = Platform.Descendants(e).Select(i => ((i as Image)?.Source ?? (i as ImageButton)?.Source) as FileImageSource);
                         value = images.FirstOrDefault(i => i != null)?.File;
                     }
+                    else if ((e is Cell || IsTappable(e)) && string.IsNullOrEmpty(Text(e)) && Platform.Descendants(e).OfType<Image>().FirstOrDefault(i => i.IsVisible)?.Source is FileImageSource picture)
+                    {
+                        // The first picture of a row or a tappable view may tell its state (a marked station, a
+                        // chosen time or date).
+                        value += " [" + picture.File + "]";
+                    }
                     break;
             }
             var enabled = e is VisualElement v ? v.IsEnabled : !(e is Cell c) || c.IsEnabled;
             var name = NameOf(e);
             return (e is Cell ? "row" : e.GetType().Name) + (name == null ? string.Empty : " " + name) + ": " + value
-                + (enabled ? string.Empty : " (disabled)");
+                + (enabled ? string.Empty : " (disabled)") + Rendered(e, value);
+        }
+
+        /// <summary>
+        /// The native view a renderer made for the element, or null.
+        /// </summary>
+        static Android.Views.View Native(Element e)
+        {
+            return (Platform.RendererOf(e)?.View as Android.Views.ViewGroup)?.GetChildAt(0);
+        }
+
+        /// <summary>
+        /// What the Android renderers set on the native views, in braces: a label's underline and
+        /// line limit, a picker's icon, and the circle an image shown as the value is clipped to
+        /// when drawn.
+        /// </summary>
+        static string Rendered(Element e, string value)
+        {
+            var parts = new List<string>();
+            if (Native(e) is Android.Widget.TextView text)
+            {
+                parts.Add(text.PaintFlags.HasFlag(Android.Graphics.PaintFlags.UnderlineText) ? "underlined" : null);
+                parts.Add(text.Ellipsize == null ? null : "at most " + text.MaxLines + " lines…");
+                parts.Add(text.Background is Android.Graphics.Drawables.LayerDrawable ? "icon at the end" : null);
+            }
+            var image = Platform.RendererOf(Platform.Descendants(e).OfType<Image>().FirstOrDefault(i => i.IsVisible
+                && (i == e || i.Source is FileImageSource file && value?.Contains(file.File) == true)))?.View;
+            if (image?.Width > 0)
+            {
+                var canvas = new Android.Graphics.Canvas();
+                image.Draw(canvas);
+                var circle = canvas.Clip?.Circle;
+                var ring = canvas.Drawn.LastOrDefault().Paint;
+                parts.Add(circle == null ? null : FormattableString.Invariant($"circle r{circle.Value.Radius} at {circle.Value.X},{circle.Value.Y}")
+                    + (ring == null ? string.Empty : FormattableString.Invariant($" in a {(ring.Color.Equals(Android.Graphics.Color.White) ? "white " : string.Empty)}{ring.StrokeWidth}px ring")));
+            }
+            parts.RemoveAll(p => p == null);
+            return parts.Count == 0 ? string.Empty : " {" + string.Join(", ", parts) + "}";
         }
 
         /// <summary>
@@ -355,7 +420,35 @@ namespace StandInDevice
             return null;
         }
 
-        void Tap(Element e, string unused)
+        /// <summary>
+        /// What the app put on a map: where its camera is, its pins, polygons and lines.
+        /// </summary>
+        static string DescribeMap(GoogleMap map)
+        {
+            var camera = map.CameraPosition;
+            return (camera == null ? "no camera" : FormattableString.Invariant($"centre {camera.Target.Latitude:0.#####},{camera.Target.Longitude:0.#####} zoom {camera.Zoom:0.#}"))
+                + "; pins: " + (map.Pins.Count == 0 ? "none" : string.Join(", ", map.Pins.Select(p => p.Label)))
+                + "; polygons: " + map.Polygons.Count + " (holes: " + map.Polygons.Sum(p => p.Holes.Count) + ")"
+                + "; lines: " + map.Polylines.Count + " (points: " + map.Polylines.Sum(l => l.Positions.Count) + ")";
+        }
+
+        /// <summary>
+        /// A point on a map given as "lat,lng".
+        /// </summary>
+        static bool TryPosition(string text, out MapPosition position)
+        {
+            var parts = text.Split(',');
+            position = default;
+            if (parts.Length != 2 || !double.TryParse(parts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out var lat)
+                || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var lng))
+            {
+                return false;
+            }
+            position = new MapPosition(lat, lng);
+            return true;
+        }
+
+        void Tap(Element e, string at)
         {
             if (e is VisualElement v && !v.IsEnabled || e is Cell c && !c.IsEnabled)
             {
@@ -364,7 +457,7 @@ namespace StandInDevice
             }
             switch (e)
             {
-                case ToolbarItem item:
+                case MenuItem item:
                     ((IMenuItemController)item).Activate();
                     break;
                 case Cell cell:
@@ -390,6 +483,9 @@ namespace StandInDevice
                 case SearchBar search:
                     ((ISearchBarController)search).OnSearchButtonPressed();
                     break;
+                case GoogleMap map when TryPosition(at, out var point):
+                    map.SendMapClicked(point);
+                    break;
                 case View view when IsTappable(view):
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired <= 1).ToList())
                     {
@@ -397,7 +493,7 @@ namespace StandInDevice
                     }
                     break;
                 default:
-                    Write("nothing happens when that is tapped");
+                    Write(e is GoogleMap ? "tap a map at lat,lng" : "nothing happens when that is tapped");
                     break;
             }
         }
@@ -408,9 +504,14 @@ namespace StandInDevice
             {
                 input.Text = text;
             }
+            else if (e is GoogleMap map && TryPosition(text, out var centre))
+            {
+                // The person pans the map there: the camera moves at its zoom and idles.
+                map.MoveCamera(Xamarin.Forms.GoogleMaps.CameraUpdateFactory.NewPositionZoom(centre, map.CameraPosition?.Zoom ?? 16));
+            }
             else
             {
-                Write("that control takes no typing");
+                Write(e is GoogleMap ? "type lat,lng on a map" : "that control takes no typing");
             }
         }
 
@@ -424,11 +525,18 @@ namespace StandInDevice
                 case DatePicker date when DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var day) || DateTime.TryParse(text, out day):
                     date.Date = day.Date;
                     break;
+                case Carousel carousel when int.TryParse(text, out var card) && card >= 0 && card < (carousel.ItemsSource?.Cast<object>().Count() ?? 0):
+                    carousel.Position = card;
+                    break;
+                case Stepper stepper when double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var count):
+                    // Pressing + or - until the count is reached: the stepper keeps within its bounds.
+                    stepper.Value = count;
+                    break;
                 case TimePicker time when TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out var at):
                     time.Time = at;
                     break;
                 default:
-                    Write("pick takes an option number for a list, a date or a time");
+                    Write("pick takes an option number for a list or a carousel, a date or a time");
                     break;
             }
         }
@@ -447,6 +555,12 @@ namespace StandInDevice
                 return;
             }
             var top = Platform.Current.Page;
+            // As on Android, back first closes an open side menu.
+            if (top is FlyoutPage menu && menu.IsPresented && Platform.Current.ModalStack.Count == 0)
+            {
+                menu.IsPresented = false;
+                return;
+            }
             if (top.SendBackButtonPressed())
             {
                 return;

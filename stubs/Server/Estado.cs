@@ -97,6 +97,10 @@ namespace BraleDex.Server
     {
         public long Id { get; set; }
         public string Nombre { get; set; }
+        /// <summary>
+        /// The hiring company's mail domain: accounts with an address there see the service.
+        /// </summary>
+        public string Dominio { get; set; }
         public double InicioHoras { get; set; }
         public double DuracionHoras { get; set; }
         public decimal Monto { get; set; }
@@ -197,9 +201,9 @@ namespace BraleDex.Server
         public decimal MontoTarifa, Monto;
         public string MetodoTexto, Comentarios, Necesidades, ComentarioCalificacion;
         public DateTime Salida, Llegada;
-        public bool Cancelado;
+        public bool Cancelado, Salio;
         public int? Calificacion;
-        public bool Terminado => !Cancelado && Salida <= DateTime.Now;
+        public bool Terminado => !Cancelado && (Salio || Salida <= DateTime.Now);
     }
 
     public class Cargo

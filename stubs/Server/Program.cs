@@ -298,7 +298,8 @@ api.MapGet("/AsientosApi", (HttpContext c, long idRutaDia, long idRutaPuntoDiaIn
         NombreEstacionInicio = a.Nombre, DireccionInicio = a.Direccion, NombreEstacionDestino = b.Nombre, DireccionDestino = b.Direccion, dia.Fecha,
         HoraInicio = dia.Salida.Hora + TimeSpan.FromMinutes(dia.Ruta.Paradas[i].Minutos), HoraLlegada = dia.Salida.Hora + TimeSpan.FromMinutes(dia.Ruta.Paradas[j].Minutos),
         AsientosDisponibles = st.Disponibles(dia), IdTarifa = tarifa.Id, MontoTarifa = tarifa.Monto,
-        Metodo = MetodoDto(u.Metodos.FirstOrDefault(m => m.Principal) ?? u.Metodos.FirstOrDefault()),
+        // The app reads Metodo without a null check: an account with no method gets an empty one.
+        Metodo = MetodoDto(u.Metodos.FirstOrDefault(m => m.Principal) ?? u.Metodos.FirstOrDefault()) ?? new { IdMetodoPago = (long?)null },
         NecesidadesEspeciales = st.D.NecesidadesEspeciales.Select(n => new { n.IdCaracteristica, n.Nombre, n.Descripcion, n.Orden, n.Precio, Caracteristicas = new object[0] })
     });
 });
@@ -534,22 +535,31 @@ todo.MapPost("/stub/paypal/expirar", (string correo) =>
     return Results.Json(new { IdMetodoPago = m.Id });
 });
 
-// ---- Corporate services ----
+// Stands in for time passing: the account's booked trips have left, so they count as finished.
+todo.MapPost("/stub/viajes/salieron", (string correo) =>
+{
+    var viajes = st.Reservas.Where(r => !r.Cancelado && string.Equals(st.Cuentas.FirstOrDefault(x => x.Id == r.IdCuenta)?.Correo, correo, StringComparison.OrdinalIgnoreCase)).ToList();
+    viajes.ForEach(r => r.Salio = true);
+    return Results.Json(new { Viajes = viajes.Count });
+});
+
+// ---- Corporate services: those of the company whose mail domain the account's address has ----
+IEnumerable<Servicio> DeSuEmpresa(HttpContext c) => st.D.Servicios.Where(s => Yo(c).Correo.EndsWith("@" + s.Dominio, StringComparison.OrdinalIgnoreCase));
 api.MapGet("/ServicioCorporativoApi", (HttpContext c, long? id) =>
 {
     var cultura = Cultura(c);
     if (id == null)
-        return Ok(st.D.Servicios.Select(s => new
+        return Ok(DeSuEmpresa(c).Select(s => new
         {
             s.Id, s.Nombre, s.FechaInicio, s.FechaFin, InicioString = s.FechaInicio.ToString("g", cultura), FinString = s.FechaFin.ToString("g", cultura), s.Monto
         }));
-    var servicio = st.D.Servicios.FirstOrDefault(s => s.Id == id);
+    var servicio = DeSuEmpresa(c).FirstOrDefault(s => s.Id == id);
     return servicio == null ? Err("El servicio no existe.", "The service does not exist.", true) : Ok(servicio.Transportes);
 });
 
-api.MapPost("/ServicioCorporativoApi", (long idTransporte, long idServicio, string latitud, string longitud, string direccion) =>
+api.MapPost("/ServicioCorporativoApi", (HttpContext c, long idTransporte, long idServicio, string latitud, string longitud, string direccion) =>
 {
-    var s = st.D.Servicios.FirstOrDefault(x => x.Id == idServicio);
+    var s = DeSuEmpresa(c).FirstOrDefault(x => x.Id == idServicio);
     var t = s?.Transportes.FirstOrDefault(x => x.IdTransporte == idTransporte);
     if (t == null)
         return Err("El vehículo no pertenece al servicio.", "The vehicle does not belong to the service.");

@@ -36,11 +36,11 @@ namespace BraleDex.Tests
 
         /// <summary>
         /// A new account made on the server, and a fresh install logged in with it from LoginPage,
-        /// as the account's owner would after reading the mail.
+        /// as the account's owner would after reading the mail; its address is in the given domain.
         /// </summary>
-        public static Phone SesionIniciada(out string correo)
+        public static Phone SesionIniciada(out string correo, string dominio = "correo.example")
         {
-            correo = "viajero" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@correo.example";
+            correo = "viajero" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@" + dominio;
             var registro = $"{{\"Nombres\":\"Ana\",\"ApellidoPaterno\":\"López\",\"ApellidoMaterno\":\"Ruiz\",\"Correo\":\"{correo}\",\"FechaNacimiento\":\"1990-05-01T00:00:00\",\"Direccion\":\"Reforma 10\",\"TelefonoMovil\":\"5512345678\",\"IdCliente\":1,\"Culture\":\"es\"}}";
             using (var http = new HttpClient())
                 http.PostAsync(Servidor.Actual.Base + "api/SingnUpApi", new StringContent(registro, Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();

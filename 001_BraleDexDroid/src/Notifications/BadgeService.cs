@@ -37,8 +37,8 @@ namespace BraleDex.Droid.Notifications
             catch (Exception ex)
             {
             }
-            // The badge work is only queued on the UI thread, so the service stops before it may
-            // have run.
+            // OnStartCommand runs on the UI thread, so RunOnUiThread has already run the badge work
+            // when the service stops.
             StopForeground(true);
             StopSelf();
             return base.OnStartCommand(intent, flags, startId);

@@ -47,7 +47,8 @@ namespace BraleDex.Droid.Notifications
             catch (Exception ex)
             {
             }
-            // The message is only queued, so the service stops before it may have been sent.
+            // OnStartCommand runs on the UI thread, so RunOnUiThread has already sent the message
+            // when the service stops.
             StopForeground(true);
             StopSelf();
             return base.OnStartCommand(intent, flags, startId);

@@ -96,8 +96,10 @@ namespace BraleDex.ViewModel
             Pantallas.Add(new SampleCategory { Page = typeof(ViajesPage), Icon = Icon.FARoad, Name = resmgr.GetString("Viajes",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(NotificacionesPage), Icon = Icon.FABell, Name = resmgr.GetString("Notificaciones",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(ServiciosCorporativosPage), Icon = Icon.FABuildingO, Name = resmgr.GetString("ServiciosCorporativos",ci) });
+            Pantallas.Add(new SampleCategory { Page = typeof(CodigoAcceso), Icon = Icon.FAQrcode, Name = resmgr.GetString("CodigoAcceso",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(MetodosPagoPage), Icon = Icon.FAMoney, Name = resmgr.GetString("MetodosdePago", ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(TerminosCondicionesPage), Icon = Icon.FALaw, Name = resmgr.GetString("TerminosCond",ci) });
+            Pantallas.Add(new SampleCategory { Page = typeof(AvisoPrivacidadPage), Icon = Icon.FALaw, Name = resmgr.GetString("AvisoDePrivacidad",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(AboutPage), Icon = Icon.FAInfoCircle, Name = resmgr.GetString("AcercaDe",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(ChangePasswordPage), Icon = Icon.FALock, Name = resmgr.GetString("CambiarPasword",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(CerrarSesionPage), Icon = Icon.FALock, Name = resmgr.GetString("CerrarSesion",ci) });

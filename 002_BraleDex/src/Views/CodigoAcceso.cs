@@ -27,8 +27,17 @@ namespace BraleDex.Views
         }
 
         /// <summary>
+        /// Once the page has left the screen the countdown runs out without waiting or closing.
+        /// </summary>
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            _vm.Activo = false;
+        }
+
+        /// <summary>
         /// async void because it is an event handler; the awaits run on after PropertyChanged
-        /// returns, so exceptions from DisplayAlert or PopAsync cannot reach the view model.
+        /// returns, so exceptions from DisplayAlert or PopModalAsync cannot reach the view model.
         /// </summary>
         private async void VmOnPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
@@ -42,13 +51,13 @@ namespace BraleDex.Views
                     var resmgr = new ResourceManager("BraleDex.Resources.AppResources", typeof(TranslateExtension).GetTypeInfo().Assembly);
                     var ci = CrossMultilingual.Current.CurrentCultureInfo;
                     await DisplayAlert(resmgr.GetString("CodigoAcceso", ci), resmgr.GetString("CodigoAccesoError", ci), "OK");
-                    await Navigation.PopAsync();
+                    await Navigation.PopModalAsync();
                 }
             }
             // "CloseError" pops straight away, without a notice.
             if (e.PropertyName == "CloseError")
             {
-                await Navigation.PopAsync();
+                await Navigation.PopModalAsync();
             }
         }
     }

@@ -57,6 +57,8 @@ namespace BraleDex.Views
             map.InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(_defaultLatitud, _defaultLongitud), _defaultZoomLevel);
             map.UiSettings.ZoomControlsEnabled = false;
 
+            // OpenViajes runs this again after a booking; the handler stays attached once.
+            map.CameraIdled -= Map_CameraIdled;
             map.CameraIdled += Map_CameraIdled;
 
             LabelZona.IsVisible = false;

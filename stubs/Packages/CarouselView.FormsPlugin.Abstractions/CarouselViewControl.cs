@@ -1,6 +1,7 @@
 // Stand-in for the CarouselView.FormsPlugin package (not served here): a view showing one item of
-// ItemsSource per page. Position is the page shown; each change raises PositionSelected, and a new
-// non-empty ItemsSource selects its first page as the real control does.
+// ItemsSource per page. Position is the page shown (its content: the ItemTemplate's view over the
+// item); each change raises PositionSelected, and a new non-empty ItemsSource selects its first page
+// as the real control does.
 using System;
 using System.Collections;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace CarouselView.FormsPlugin.Abstractions
         public int NewValue { get; set; }
     }
 
-    public class CarouselViewControl : View
+    public class CarouselViewControl : ContentView
     {
         public static readonly BindableProperty ItemsSourceProperty =
             BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(CarouselViewControl), null,
@@ -115,7 +116,11 @@ namespace CarouselView.FormsPlugin.Abstractions
 
         void OnItemsSourceChanged(IEnumerable items)
         {
-            if (items == null || !items.Cast<object>().Any()) return;
+            if (items == null || !items.Cast<object>().Any())
+            {
+                Content = null;
+                return;
+            }
             // Setting 0 over 0 changes nothing, so the first page is announced here.
             if (Position != 0) Position = 0;
             else OnPositionSelected(0);
@@ -123,6 +128,10 @@ namespace CarouselView.FormsPlugin.Abstractions
 
         void OnPositionSelected(int position)
         {
+            var item = ItemsSource?.Cast<object>().ElementAtOrDefault(position);
+            var page = item == null ? null : ItemTemplate?.CreateContent() as View;
+            if (page != null) page.BindingContext = item;
+            Content = page;
             PositionSelected?.Invoke(this, new PositionSelectedEventArgs { NewValue = position });
         }
     }
