@@ -45,7 +45,7 @@ namespace BraleDex.Tests
             for (var i = 0; ; i++)
             {
                 try { using (new TcpClient("127.0.0.1", puerto)) break; }
-                catch (SocketException) when (i < 100) { Thread.Sleep(100); }
+                catch (SocketException) when (i < 300) { Thread.Sleep(100); }
             }
             Environment.SetEnvironmentVariable("BRALEDEX_SERVER", Base);
         }
