@@ -128,7 +128,9 @@ namespace BraleDex.Tests
             var pantalla = phone.Execute("show");
             Assert.Contains("Entry: 5598765432", pantalla);
             Assert.Contains("Entry: Insurgentes 200", pantalla);
-            var uri = ((PerfilViewModel)Platform.Current.VisiblePage.BindingContext).User.FotoUri;
+            var vm = (PerfilViewModel)Platform.Current.VisiblePage.BindingContext;
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => !string.IsNullOrEmpty(vm.User?.FotoUri), 5000));
+            var uri = vm.User.FotoUri;
             using (var http = new HttpClient())
                 Assert.Equal(File.ReadAllBytes(foto), http.GetByteArrayAsync(uri).Result);
         }
