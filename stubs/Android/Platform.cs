@@ -129,6 +129,18 @@ namespace Xamarin.Forms.Platform.Android
 
         internal static void Load(Application application)
         {
+            // A dialog belongs to the activity's window: the earlier launch's close unanswered.
+            List<object> open;
+            lock (s_dialogs)
+            {
+                open = s_dialogs.ToList();
+                s_dialogs.Clear();
+            }
+            foreach (var dialog in open)
+            {
+                (dialog as AlertArguments)?.SetResult(false);
+                (dialog as ActionSheetArguments)?.SetResult(null);
+            }
             Current = new Platform(application);
             Current.Refresh();
         }
@@ -240,6 +252,20 @@ namespace Xamarin.Forms.Platform.Android
             return "no alert is open";
         }
 
+        /// <summary>
+        /// Dismisses the open action sheet as Android's back key does: it answers null.
+        /// </summary>
+        public static string Dismiss()
+        {
+            if (!(OpenDialog is ActionSheetArguments sheet))
+            {
+                return "no action sheet is open";
+            }
+            Close(sheet);
+            sheet.SetResult(null);
+            return "(dismissed)";
+        }
+
         static void Close(object dialog)
         {
             lock (s_dialogs)
@@ -254,15 +280,36 @@ namespace Xamarin.Forms.Platform.Android
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(s_popupSubscriber, "Xamarin.ShowActionSheet");
             MessagingCenter.Subscribe<Page, AlertArguments>(s_popupSubscriber, "Xamarin.SendAlert", (page, args) =>
             {
+                if (!Here(page))
+                {
+                    return;
+                }
                 lock (s_dialogs) { s_dialogs.Add(args); }
                 Say("[alert] " + args.Title + ": " + args.Message + " (" + string.Join(" / ", new[] { args.Accept, args.Cancel }.Where(b => b != null)) + ")");
             });
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(s_popupSubscriber, "Xamarin.ShowActionSheet", (page, args) =>
             {
+                if (!Here(page))
+                {
+                    return;
+                }
                 lock (s_dialogs) { s_dialogs.Add(args); }
                 var options = args.Buttons.Concat(new[] { args.Destruction, args.Cancel }).Where(b => b != null);
                 Say("[choose] " + args.Title + ": " + string.Join(" / ", options));
             });
+        }
+
+        /// <summary>
+        /// As Android's popup manager does, a popup shows only when its page belongs to the app on
+        /// screen: a page of an earlier launch, or one no longer in the app, shows none.
+        /// </summary>
+        static bool Here(Element page)
+        {
+            while (page.Parent != null)
+            {
+                page = page.Parent;
+            }
+            return page == Current?._application;
         }
 
         /// <summary>
@@ -298,7 +345,7 @@ namespace Xamarin.Forms.Platform.Android
             // The top page fills the screen, as the activity lays it out; its views then take
             // their sizes.
             var screen = Device.Info.ScaledScreenSize;
-            if (Environment.GetEnvironmentVariable("I10_NOLAYOUT") == null && Page != null && Page.Bounds.Size != screen)
+            if (Page != null && Page.Bounds.Size != screen)
             {
                 Page.Layout(new Rectangle(Point.Zero, screen));
                 _shown.ForEach(Render);

@@ -386,7 +386,7 @@ namespace StandInDevice
             }
             var image = Platform.RendererOf(Platform.Descendants(e).OfType<Image>().FirstOrDefault(i => i.IsVisible
                 && (i == e || i.Source is FileImageSource file && value?.Contains(file.File) == true)))?.View;
-            if (image?.Width > 0)
+            if (image?.Width > 0 && image.Height > 0)
             {
                 var canvas = new Android.Graphics.Canvas();
                 image.Draw(canvas);
@@ -549,9 +549,9 @@ namespace StandInDevice
                 Write(Platform.Answer(alert.Cancel));
                 return;
             }
-            if (dialog is ActionSheetArguments sheet && sheet.Cancel != null)
+            if (dialog is ActionSheetArguments sheet)
             {
-                Write(Platform.Answer(sheet.Cancel));
+                Write(sheet.Cancel != null ? Platform.Answer(sheet.Cancel) : Platform.Dismiss());
                 return;
             }
             var top = Platform.Current.Page;
