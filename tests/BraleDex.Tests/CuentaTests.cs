@@ -105,7 +105,7 @@ namespace BraleDex.Tests
         }
 
         [Fact]
-        public void PerfilGuardaLosCambios()
+        public void PerfilGuardaLosCambiosYLaFoto()
         {
             using var phone = Pantalla.SesionIniciada(out var correo);
             Menu(phone, "Datos personales");
@@ -115,6 +115,11 @@ namespace BraleDex.Tests
             phone.Execute("answer OK");
             phone.Escribe("Entry: ()", "5598765432");
             phone.Escribe("Entry: Reforma 10", "Insurgentes 200");
+            var foto = Path.GetTempFileName();
+            File.WriteAllBytes(foto, new byte[] { 0xFF, 0xD8, 0xFF, 0xE0, 1, 2, 3 });
+            phone.Execute("photo " + foto);
+            phone.Toca("avatar");
+            phone.Execute("answer Galería");
             Assert.Contains("Guardado correctamente", phone.Toca("Guardar Cambios"));
             phone.Execute("answer OK");
 
@@ -123,6 +128,11 @@ namespace BraleDex.Tests
             var pantalla = phone.Execute("show");
             Assert.Contains("Entry: 5598765432", pantalla);
             Assert.Contains("Entry: Insurgentes 200", pantalla);
+            var vm = (PerfilViewModel)Platform.Current.VisiblePage.BindingContext;
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => !string.IsNullOrEmpty(vm.User?.FotoUri), 5000));
+            var uri = vm.User.FotoUri;
+            using (var http = new HttpClient())
+                Assert.Equal(File.ReadAllBytes(foto), http.GetByteArrayAsync(uri).Result);
         }
 
         [Fact]
