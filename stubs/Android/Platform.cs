@@ -342,12 +342,15 @@ namespace Xamarin.Forms.Platform.Android
             {
                 Render(page);
             }
-            // The top page fills the screen, as the activity lays it out; its views then take
-            // their sizes.
-            var screen = Device.Info.ScaledScreenSize;
-            if (Page != null && Page.Bounds.Size != screen)
+            // A page not laid out yet (the top page, or one pushed since) fills its container, else
+            // the screen, as its renderer lays it out; its views then take their sizes.
+            var unsized = _shown.Where(p => p.Width <= 0).ToList();
+            foreach (var page in unsized.Where(p => p.Width <= 0))
             {
-                Page.Layout(new Rectangle(Point.Zero, screen));
+                page.Layout(new Rectangle(Point.Zero, page.Parent is Page parent && parent.Width > 0 ? parent.Bounds.Size : Device.Info.ScaledScreenSize));
+            }
+            if (unsized.Count > 0)
+            {
                 _shown.ForEach(Render);
             }
         }
