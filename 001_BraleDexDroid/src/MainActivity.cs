@@ -1,12 +1,5 @@
-using System.Collections.Generic;
-using System.Globalization;
-using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
-using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
-using Xamarin.Forms.GoogleMaps;
 
 namespace BraleDex.Droid
 {
@@ -24,9 +17,7 @@ namespace BraleDex.Droid
             instance = this;
             base.OnCreate(bundle);
             global::Xamarin.Forms.Forms.Init(this, bundle);
-            // What Xamarin.FormsGoogleMaps.Init sets up: the map's reverse geocoder, here the
-            // places service behind the app's API address.
-            Geocoder.AddressesForPosition = DireccionesAsync;
+            global::Xamarin.FormsGoogleMaps.Init(this, bundle);
 
             if (Intent.HasExtra("notificacion"))
             {
@@ -35,21 +26,6 @@ namespace BraleDex.Droid
             }
 
             LoadApplication(new App());
-        }
-
-        /// <summary>
-        /// The addresses near a position, nearest first.
-        /// </summary>
-        static async Task<IEnumerable<string>> DireccionesAsync(Position position)
-        {
-            using (var http = new HttpClient())
-            {
-                var url = string.Format(CultureInfo.InvariantCulture, "{0}places/geocode?latlng={1},{2}", Entities.Settings.ApiUri, position.Latitude, position.Longitude);
-                using (var json = JsonDocument.Parse(await http.GetStringAsync(url)))
-                {
-                    return json.RootElement.GetProperty("results").EnumerateArray().Select(r => r.GetProperty("formatted_address").GetString()).ToList();
-                }
-            }
         }
     }
 }

@@ -1,12 +1,46 @@
 // Stand-in for the Xamarin.Firebase.Iid, Xamarin.Firebase.Messaging and Xamarin.Azure.NotificationHubs
-// bindings. Firebase here is the stand-in device: it hands out a token per install run and
-// delivers the data messages the device's `push` command sends. The notification hub keeps its
-// registrations in memory.
+// bindings, and for the Android part of Xamarin.Forms.GoogleMaps. Firebase here is the stand-in
+// device: it hands out a token per install run and delivers the data messages the device's `push`
+// command sends. The notification hub keeps its registrations in memory. The map's reverse geocoder
+// asks the server stand-in's places/geocode at the app's server address (BRALEDEX_SERVER).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
+
+namespace Xamarin
+{
+    public static class FormsGoogleMaps
+    {
+        static readonly HttpClient s_http = new HttpClient();
+
+        public static void Init(Activity activity, Bundle bundle)
+        {
+            Forms.GoogleMaps.Geocoder.AddressesForPosition = AddressesAsync;
+        }
+
+        /// <summary>
+        /// The addresses near a position, nearest first.
+        /// </summary>
+        static async Task<IEnumerable<string>> AddressesAsync(Forms.GoogleMaps.Position position)
+        {
+            var server = Environment.GetEnvironmentVariable("BRALEDEX_SERVER");
+            if (string.IsNullOrWhiteSpace(server))
+                server = "http://localhost:5080/";
+            var url = string.Format(CultureInfo.InvariantCulture, "{0}/api/places/geocode?latlng={1},{2}", server.TrimEnd('/'), position.Latitude, position.Longitude);
+            using (var json = JsonDocument.Parse(await s_http.GetStringAsync(url)))
+            {
+                return json.RootElement.GetProperty("results").EnumerateArray().Select(r => r.GetProperty("formatted_address").GetString()).ToList();
+            }
+        }
+    }
+}
 
 namespace Firebase.Iid
 {

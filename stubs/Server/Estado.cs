@@ -397,8 +397,6 @@ namespace BraleDex.Server
     /// </summary>
     public static class Json
     {
-        public static readonly JsonSerializerOptions Salida = Como(new JsonSerializerOptions());
-
         public static JsonSerializerOptions Como(JsonSerializerOptions o)
         {
             o.PropertyNamingPolicy = null;

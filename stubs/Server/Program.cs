@@ -1,15 +1,12 @@
 // Stand-in for the app's servers, on this machine only: the REST API under /api/ (Settings.ApiUri),
 // the password-grant token endpoint /token, Openpay's card tokens /openpay/v1/{merchant}/tokens, the
-// Google Places calls of the app's PlacesBar under /api/places/, the SignalR 2 hub UbicacionesHub
-// under /signalr, and /stub/ calls that stand in for the operators and drivers. State is in memory
-// (Estado.cs), seeded from datos.json. Business errors are HTTP 200 with Error=true.
-using System.Collections.Concurrent;
+// Google Places calls of the app's PlacesBar under /api/places/, and /stub/ calls that stand in for
+// the operators and drivers. State is in memory (Estado.cs), seeded from datos.json. Business errors
+// are HTTP 200 with Error=true.
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
-using System.Text.Json.Nodes;
-using System.Threading.Channels;
 using BraleDex.Server;
 
 var builder = WebApplication.CreateBuilder(args);
@@ -21,11 +18,9 @@ var app = builder.Build();
 var correo = Environment.GetEnvironmentVariable("MAIL_FILE") ?? Path.Combine(AppContext.BaseDirectory, "correo.txt");
 var st = new Estado(Path.Combine(AppContext.BaseDirectory, "datos.json"), correo);
 var minutosToken = double.TryParse(Environment.GetEnvironmentVariable("TOKEN_MINUTES"), NumberStyles.Float, CultureInfo.InvariantCulture, out var mt) ? mt : st.D.MinutosToken;
-var conexiones = new ConcurrentDictionary<string, Channel<string>>();
-long mensaje = 0;
 Console.WriteLine($"Correo saliente: {correo}");
 
-// One request at a time touches the state; the hub's event streams stay outside.
+// One request at a time touches the state.
 var unoAUno = new SemaphoreSlim(1);
 app.Use(async (c, next) =>
 {
@@ -96,12 +91,6 @@ object MetodoDto(Metodo m) => m == null ? null : new
 };
 string Estatus(Reserva r) => r.Cancelado ? "Cancelado" : r.Terminado ? "Finalizado" : "Reservado";
 string FotoUri(HttpContext c, Cuenta u) => u.FotoId == null ? null : $"{c.Request.Scheme}://{c.Request.Host}/api/fotos/{u.FotoId}";
-void Enviar(string json)
-{
-    var m = $"{{\"C\":\"{Interlocked.Increment(ref mensaje)}\",\"M\":[{json}]}}";
-    foreach (var canal in conexiones.Values)
-        canal.Writer.TryWrite(m);
-}
 
 // ---- Accounts: token, sign up, password, profile, log out ----
 todo.MapPost("/token", async (HttpRequest r) =>
@@ -634,59 +623,8 @@ todo.MapGet("/api/places/geocode", (string latlng) =>
     return Results.Json(new { results = new[] { new { formatted_address = $"{l.Nombre}, {l.Direccion}", place_id = $"lugar-{l.Id}" } }, status = "OK" });
 });
 
-// ---- SignalR 2 hub UbicacionesHub (server-sent events), and the drivers' position reports ----
-todo.MapGet("/signalr/negotiate", (HttpContext c, string clientProtocol, string connectionData) =>
-{
-    if (SesionDe(c) == null)
-        return Results.Unauthorized();
-    if (connectionData?.Contains("ubicacioneshub", StringComparison.OrdinalIgnoreCase) != true)
-        return Results.BadRequest("Unrecognized hub");
-    var token = Aleatorio(16);
-    conexiones[token] = Channel.CreateUnbounded<string>();
-    return Results.Json(new
-    {
-        Url = "/signalr", ConnectionToken = token, ConnectionId = Guid.NewGuid().ToString(), KeepAliveTimeout = (double?)null, DisconnectTimeout = 30.0,
-        ConnectionTimeout = 110.0, TryWebSockets = false, ProtocolVersion = clientProtocol ?? "2.1", TransportConnectTimeout = 5.0, LongPollDelay = 0.0
-    });
-});
-
-async Task Conectar(HttpContext c, string transport, string connectionToken)
-{
-    if (transport != "serverSentEvents" || connectionToken == null || !conexiones.TryGetValue(connectionToken, out var canal))
-    {
-        c.Response.StatusCode = 400;
-        return;
-    }
-    c.Response.ContentType = "text/event-stream";
-    async Task Escribir(string dato) { await c.Response.WriteAsync($"data: {dato}\n\n"); await c.Response.Body.FlushAsync(); }
-    await Escribir("initialized");
-    await Escribir($"{{\"C\":\"{Interlocked.Read(ref mensaje)}\",\"S\":1,\"M\":[]}}");
-    try
-    {
-        await foreach (var m in canal.Reader.ReadAllAsync(CancellationTokenSource.CreateLinkedTokenSource(c.RequestAborted, app.Lifetime.ApplicationStopping).Token))
-            await Escribir(m);
-    }
-    catch (OperationCanceledException) { }
-}
-app.MapGet("/signalr/connect", Conectar);
-app.MapGet("/signalr/reconnect", Conectar);
-app.MapGet("/signalr/start", (string connectionToken) =>
-    connectionToken != null && conexiones.ContainsKey(connectionToken) ? Results.Json(new { Response = "started" }) : Results.BadRequest());
-app.MapPost("/signalr/send", async (HttpRequest r, string connectionToken) =>
-{
-    // The hub has no server methods: every invocation is answered with an error.
-    var f = Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(await new StreamReader(r.Body).ReadToEndAsync());
-    var inv = JsonNode.Parse(f.TryGetValue("data", out var d) && d.ToString().Length > 0 ? d.ToString() : "{}");
-    return Results.Json(new { I = inv?["I"]?.ToString(), E = $"'{inv?["M"]}' method could not be resolved on hub UbicacionesHub." });
-});
-app.MapPost("/signalr/abort", (string connectionToken) =>
-{
-    if (connectionToken != null && conexiones.TryRemove(connectionToken, out var canal))
-        canal.Writer.TryComplete();
-    return Results.Ok();
-});
-
-// Stands in for a driver's phone: reports a vehicle position, pushed to every hub client.
+// ---- The drivers' position reports ----
+// Stands in for a driver's phone: reports a vehicle position, shown when its service is reopened.
 todo.MapPost("/stub/ubicacion", (long idTransporte, string latitud, string longitud) =>
 {
     var t = st.D.Servicios.SelectMany(s => s.Transportes).FirstOrDefault(x => x.IdTransporte == idTransporte);
@@ -694,9 +632,7 @@ todo.MapPost("/stub/ubicacion", (long idTransporte, string latitud, string longi
     if (t == null || lat == null || lng == null)
         return Results.NotFound(new { error = "vehículo o posición no válidos" });
     (t.Latitud, t.Longitud) = (lat, lng);
-    var u = new { t.IdTransporte, Latitud = lat, Longitud = lng, FechaUbicacion = DateTime.Now, t.Nombre, Placa = t.Tag };
-    Enviar(JsonSerializer.Serialize(new { H = "UbicacionesHub", M = "CambioUbicacion", A = new[] { u } }, Json.Salida));
-    return Results.Json(new { Clientes = conexiones.Count });
+    return Results.Json(new { t.IdTransporte, Latitud = lat, Longitud = lng });
 });
 
 app.Run();

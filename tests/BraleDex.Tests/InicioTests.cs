@@ -19,7 +19,7 @@ namespace BraleDex.Tests
     public class InicioTests
     {
         [Fact]
-        public void IngresaMuestraLogin()
+        public void IngresaMuestraLoginYRegistrateSignUp()
         {
             var home = LaunchFresh(out var phone, out var settings);
             try
@@ -30,21 +30,9 @@ namespace BraleDex.Tests
                 var login = phone.Execute("show");
                 Assert.StartsWith("LoginPage", login);
                 Assert.Contains("(E-mail)", login);
-            }
-            finally
-            {
-                phone.Dispose();
-                File.Delete(settings);
-            }
-        }
 
-        [Fact]
-        public void RegistrateMuestraSignUp()
-        {
-            var home = LaunchFresh(out var phone, out var settings);
-            try
-            {
-                Assert.DoesNotContain("CRASH", phone.Execute("tap " + Pantalla.Numero(home, "Regístrate")));
+                phone.Execute("back");
+                Assert.DoesNotContain("CRASH", phone.Execute("tap " + Pantalla.Numero(phone.Execute("show"), "Regístrate")));
 
                 Assert.IsType<SignUpPage>(Platform.Current.VisiblePage);
                 Assert.StartsWith("SignUpPage", phone.Execute("show"));

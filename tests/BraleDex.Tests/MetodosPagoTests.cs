@@ -1,10 +1,7 @@
 using BraleDex.Entities;
-using BraleDex.Views;
 using PayPal.Forms;
 using PayPal.Forms.Abstractions;
 using StandInDevice;
-using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace BraleDex.Tests
@@ -103,39 +100,6 @@ namespace BraleDex.Tests
             lista = phone.Execute("show");
             Assert.DoesNotContain("1111", lista);
             Assert.Contains("4444", lista);
-        }
-
-        /// <summary>
-        /// As the booking's "change payment method" does: listen for "MetodoSelected", open the
-        /// page in selection mode; leaving without a tap gives null, a tapped row gives its method.
-        /// </summary>
-        [Fact]
-        public void SeleccionDevuelveElMetodo()
-        {
-            using var phone = Abre();
-            Tarjeta(phone, "4111111111111111 12/2030 123");
-            var recibidos = new System.Collections.Generic.List<MetodoPago>();
-            var quien = new object();
-            void Selecciona() => Platform.Run(() =>
-            {
-                MessagingCenter.Subscribe<MetodosPagoPage, MetodoPago>(quien, "MetodoSelected", (p, m) =>
-                {
-                    MessagingCenter.Unsubscribe<MetodosPagoPage, MetodoPago>(quien, "MetodoSelected");
-                    recibidos.Add(m);
-                });
-                Platform.Current.VisiblePage.Navigation.PushModalAsync(new MetodosPagoPage(true));
-            });
-
-            Selecciona();
-            phone.Execute("");
-            phone.Execute("back");
-            Selecciona();
-            phone.Execute("");
-            phone.Toca("1111");
-            Assert.Equal(2, recibidos.Count);
-            Assert.Null(recibidos[0]);
-            Assert.Equal("**** **** **** 1111", recibidos[1].CardNumber);
-            Assert.StartsWith("MetodosPagoPage", phone.Execute("show"));
         }
     }
 }

@@ -37,8 +37,8 @@ namespace BraleDex.Droid.Notifications
             catch (Exception ex)
             {
             }
-            // OnStartCommand runs on the UI thread, so RunOnUiThread has already run the badge work
-            // when the service stops.
+            // The badge work is only queued on the UI thread, so the service stops before it may
+            // have run.
             StopForeground(true);
             StopSelf();
             return base.OnStartCommand(intent, flags, startId);

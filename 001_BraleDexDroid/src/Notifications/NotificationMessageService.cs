@@ -47,8 +47,7 @@ namespace BraleDex.Droid.Notifications
             catch (Exception ex)
             {
             }
-            // OnStartCommand runs on the UI thread, so RunOnUiThread has already sent the message
-            // when the service stops.
+            // The message is only queued, so the service stops before it may have been sent.
             StopForeground(true);
             StopSelf();
             return base.OnStartCommand(intent, flags, startId);

@@ -1,7 +1,7 @@
 // Stand-in for the Xamarin.Forms.GoogleMaps package (not served here): a map view with no tiles.
 // It keeps its pins, lines and polygons, and its camera: MoveCamera and MoveToRegion set
 // CameraPosition and raise CameraIdled, as the real map does once the camera stops. Reverse
-// geocoding asks the host's Geocoder.AddressesForPosition hook.
+// geocoding asks Geocoder.AddressesForPosition, which the package's Android part sets.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -185,8 +185,8 @@ namespace Xamarin.Forms.GoogleMaps
     }
 
     /// <summary>
-    /// The platform's reverse geocoder. The host points AddressesForPosition at its service; with
-    /// none set there is no geocoding service and the lookup fails.
+    /// The platform's reverse geocoder. Xamarin.FormsGoogleMaps.Init points AddressesForPosition
+    /// at its service; with none set there is no geocoding service and the lookup fails.
     /// </summary>
     public sealed class Geocoder
     {
