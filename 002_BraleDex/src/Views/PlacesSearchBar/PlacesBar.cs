@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace BraleDex.Views.PlacesSearchBar
@@ -28,6 +29,9 @@ namespace BraleDex.Views.PlacesSearchBar
             {
                 return;
             }
+            // The answer may already be in when the call returns: the search waits until every
+            // TextChanged handler has run, so PlacesRetrieved always comes after them.
+            await Task.Yield();
             var result = await Places.GetPlaces(e.NewTextValue, ApiKey, Language, Components);
             if (result != null)
             {
