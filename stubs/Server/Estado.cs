@@ -213,6 +213,15 @@ namespace BraleDex.Server
         public DateTime Fecha;
     }
 
+    /// <summary>
+    /// The payment processor (billing) behind a booking's charge: it declines every charge. Only
+    /// the tests' own code, which sees this assembly's internals, can make it approve them.
+    /// </summary>
+    public static class Procesador
+    {
+        internal static bool Aprueba;
+    }
+
     public class Sesion
     {
         public Cuenta Cuenta;

@@ -2,7 +2,7 @@
 // the password-grant token endpoint /token, Openpay's card tokens /openpay/v1/{merchant}/tokens, the
 // Google Places calls of the app's PlacesBar under /api/places/, and /stub/ calls that stand in for
 // the operators and drivers. State is in memory (Estado.cs), seeded from datos.json. Business errors
-// are HTTP 200 with Error=true.
+// are HTTP 200 with Error=true. A booking's charge is declined: only the tests approve it (Procesador).
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
@@ -321,6 +321,8 @@ api.MapPost("/ViajeApi", async (HttpContext c) =>
     // The app compares this exact text to ask PayPal for a new consent.
     if (m.IdTipo == Estado.TipoPaypal && m.ConsentimientoVence <= DateTime.Now)
         return Err("ReingresarCredenciales", "ReingresarCredenciales");
+    if (!Procesador.Aprueba)
+        return Err("El cargo fue rechazado.", "The charge was declined.");
     var v = new Reserva
     {
         Id = st.NuevoId(), IdCuenta = u.Id, Dia = dia, IdInicio = e.IdRutaDiaPuntoInicio, IdFin = e.IdRutaDiaPuntoFin, Asientos = e.Asientos,
@@ -329,7 +331,7 @@ api.MapPost("/ViajeApi", async (HttpContext c) =>
         Llegada = dia.Fecha + dia.Salida.Hora + TimeSpan.FromMinutes(dia.Ruta.Paradas[t.Value.j].Minutos)
     };
     st.Reservas.Add(v);
-    // Billing is plain: the charge to the chosen method is recorded.
+    // The processor approved the charge to the chosen method; it is recorded.
     st.Cargos.Add(new Cargo { IdMetodo = m.Id, IdReserva = v.Id, Monto = v.Monto, Fecha = DateTime.Now });
     return Ok(v.Id);
 });

@@ -173,6 +173,7 @@ namespace BraleDex.Tests
         public void SalidaSinAsientosNoContinua()
         {
             using var phone = EnRutas(out var rutas);
+            Server.Procesador.Aprueba = true;
             var metodo = Api(HttpMethod.Post, "MetodosPagoApi?code=consentimiento");
             var salida = Api(HttpMethod.Get, "HorariosApi?idRuta=2&idEstacionInicio=2&idEstacionDestino=5")["InfoHorarios"][2]["Horarios"].AsArray().Last();
             var tarifa = Api(HttpMethod.Get, $"AsientosApi?idRutaDia={salida["IdRutaDia"]}&idRutaPuntoDiaInicio=2&idRutaPuntoDiaDestino=5");

@@ -16,6 +16,7 @@ namespace BraleDex.Tests
         [Fact]
         public void ReservaConAsientosNecesidadesYMetodoElegido()
         {
+            Server.Procesador.Aprueba = false;
             var phone = Pantalla.SesionIniciada(out _);
             var asientos = Asientos(phone, "10:00 / AM");
             Assert.Contains("Auditorio Nacional", asientos);
@@ -47,6 +48,10 @@ namespace BraleDex.Tests
             Assert.Contains("tapNecesidades: Tienes necesidades especiales / Silla de ruedas", pagina);
             Assert.Contains("90.00", pagina);
 
+            // The payment stand-in declines the charge: nothing is booked, no seat is taken.
+            Assert.Contains("[alert] Error: El cargo fue rechazado.", Finalizar(phone));
+            phone.Execute("answer Ok");
+            Server.Procesador.Aprueba = true;
             Assert.Contains("Viaje apartado exitosamente", Finalizar(phone));
             phone.Execute("answer Ok");
             Assert.StartsWith("ViajesPage", phone.Execute("show"));
@@ -62,6 +67,7 @@ namespace BraleDex.Tests
         [Fact]
         public void MisViajesProximosYPasados()
         {
+            Server.Procesador.Aprueba = true;
             var phone = ConTarjeta(out var correo);
             Menu(phone, "Viajes");
             Assert.Contains("No tienes viajes programados", phone.Execute("show"));
@@ -88,6 +94,7 @@ namespace BraleDex.Tests
         [Fact]
         public void DetalleYCancelacionLiberaAsientos()
         {
+            Server.Procesador.Aprueba = true;
             var phone = ConTarjeta(out _);
             var libres = Regex.Match(Reservar(phone, "02:00 / PM"), @"Asientos disponibles (\d+)").Value;
             phone.Toca("Zócalo");
@@ -117,6 +124,7 @@ namespace BraleDex.Tests
         [Fact]
         public void CalificacionDeViajesTerminados()
         {
+            Server.Procesador.Aprueba = true;
             var phone = ConTarjeta(out var correo);
             Reservar(phone, "10:00 / AM");
             Reservar(phone, "12:00 / PM");
@@ -148,6 +156,7 @@ namespace BraleDex.Tests
         [Fact]
         public void PaypalVencidoPideConsentimientoDeNuevo()
         {
+            Server.Procesador.Aprueba = true;
             var phone = Pantalla.SesionIniciada(out var correo);
             PayPalManagerImplementation.NextFuturePayments = Consentimiento("codigo-1");
             Menu(phone, "Métodos de pago");

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -11,8 +10,8 @@ using StandInDevice;
 namespace BraleDex.Tests
 {
     /// <summary>
-    /// The server stand-in on a free loopback port, one for the whole test run; the app finds it
-    /// through BRALEDEX_SERVER.
+    /// The server stand-in on a free loopback port, hosted in the tests' process, one for the whole
+    /// test run; the app finds it through BRALEDEX_SERVER.
     /// </summary>
     public sealed class Servidor
     {
@@ -24,24 +23,15 @@ namespace BraleDex.Tests
 
         Servidor()
         {
-            var raiz = AppContext.BaseDirectory;
-            while (!File.Exists(Path.Combine(raiz, "BraleDex.sln")))
-                raiz = Path.GetDirectoryName(raiz.TrimEnd(Path.DirectorySeparatorChar));
             var libre = new TcpListener(IPAddress.Loopback, 0);
             libre.Start();
             var puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
             libre.Stop();
             Base = $"http://127.0.0.1:{puerto}/";
 
-            var inicio = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-            inicio.ArgumentList.Add(Path.Combine(raiz, "stubs", "Server", "bin", "Debug", "net10.0", "Server.dll"));
-            inicio.ArgumentList.Add("--urls");
-            inicio.ArgumentList.Add(Base.TrimEnd('/'));
-            inicio.Environment["MAIL_FILE"] = _correo;
-            var proceso = Process.Start(inicio);
-            proceso.OutputDataReceived += (s, e) => { };
-            proceso.BeginOutputReadLine();
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => proceso.Kill();
+            Environment.SetEnvironmentVariable("MAIL_FILE", _correo);
+            var punto = typeof(Server.Procesador).Assembly.EntryPoint;
+            new Thread(() => punto.Invoke(null, new object[] { new[] { "--urls", Base.TrimEnd('/') } })) { IsBackground = true }.Start();
             for (var i = 0; ; i++)
             {
                 try { using (new TcpClient("127.0.0.1", puerto)) break; }
