@@ -112,10 +112,8 @@ namespace BraleDex.Tests
             phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "SedesPicker")} 0");
             Espera(phone, "(Seleccione una Sesión)  options: 0");
             phone.Escribe("TxtCode", "EXPO-0001");
-            phone.Toca("TxtCode");
-            var vm = (QrLectorViewModel)Platform.Current.VisiblePage.BindingContext;
-            Assert.True(SpinWait.SpinUntil(() => vm.Registro != null, 5000));
-            Assert.DoesNotContain("[alert]", phone.Execute("show"));
+            Assert.Contains("[alert] Lector QR: Acceso autorizado (OK)", phone.Toca("TxtCode"));
+            phone.Execute("answer OK");
 
             phone.Execute("scan FALSO-0001");
             phone.Toca("ABRIR CÁMARA");

@@ -74,6 +74,13 @@ namespace BraleDex.Views
             {
                 TxtCode.Focus();
             }
+
+            // The server registered the code: shown as a scan that fails shows access denied.
+            if (e.PropertyName == "CodigoCorrecto")
+            {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(AppResources.LectorQR,
+                    AppResources.AccesoAutorizado, "OK");
+            }
         }
 
         private void EventosPicker_OnSelectedIndexChanged(object sender, EventArgs e)
