@@ -107,11 +107,20 @@ namespace BraleDex.Tests
             Assert.Contains(Es ? "Debe seleccionar una sede." : "You must select a venue", phone.Toca("TxtCode"));
             phone.Execute("answer OK");
 
-            phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "EventosPicker")} 0");
-            Espera(phone, "(Seleccione la sede)  options: 0");
-            phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "SedesPicker")} 0");
+            // The first event, the second, the first again: the venues are those of the event picked.
+            var sedes = Es ? new[] { "0 Sede Reforma, 1 Sede Centro\n", "0 Sede Coyoacán\n" } : new[] { "0 Reforma venue, 1 Downtown venue\n", "0 Coyoacán venue\n" };
+            foreach (var evento in new[] { 0, 1, 0 })
+            {
+                phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "EventosPicker")} {evento}");
+                Espera(phone, "(Seleccione la sede)  options: " + sedes[evento]);
+            }
+            var sede = Pantalla.Numero(phone.Execute("show"), "SedesPicker");
+            phone.Execute($"pick {sede} 1"); // the last venue, then Reforma
+            phone.Execute($"pick {sede} 0");
             Espera(phone, "(Seleccione una Sesión)  options: 0");
+            phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "SesionesPicker")} 1");
             phone.Escribe("TxtCode", "EXPO-0001");
+            // Reforma's second session: the server takes it only with Reforma as the venue.
             Assert.Contains("[alert] Lector QR: Acceso autorizado (OK)", phone.Toca("TxtCode"));
             phone.Execute("answer OK");
 

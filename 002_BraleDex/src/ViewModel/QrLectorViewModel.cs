@@ -139,6 +139,7 @@ namespace BraleDex.ViewModel
             }
             else
             {
+                Sedes.Clear();
                 foreach (var sede in result.Result)
                 {
                     Sedes.Add(sede);
@@ -165,6 +166,7 @@ namespace BraleDex.ViewModel
             }
             else
             {
+                Sesiones.Clear();
                 foreach (var sesion in result.Result)
                 {
                     Sesiones.Add(sesion);

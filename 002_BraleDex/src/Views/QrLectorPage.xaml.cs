@@ -42,8 +42,6 @@ namespace BraleDex.Views
 
         private async void VmOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            // Items are appended, not replaced, so each raise of this list adds its names again
-            // after the existing ones.
             if (e.PropertyName == "Eventos")
             {
                 foreach (LectorCatalogo evento in _vm.Eventos)
@@ -52,8 +50,10 @@ namespace BraleDex.Views
                 }
             }
 
+            // Each load of venues or sessions replaces the names the picker held.
             if (e.PropertyName == "Sedes")
             {
+                SedesPicker.Items.Clear();
                 foreach (LectorCatalogo sede in _vm.Sedes)
                 {
                     SedesPicker.Items.Add(sede.Nombre);
@@ -62,6 +62,7 @@ namespace BraleDex.Views
 
             if (e.PropertyName == "Sesiones")
             {
+                SesionesPicker.Items.Clear();
                 foreach (LectorCatalogo sesiones in _vm.Sesiones)
                 {
                     SesionesPicker.Items.Add(sesiones.Nombre);
@@ -93,12 +94,17 @@ namespace BraleDex.Views
 
         private void SedesPicker_OnSelectedIndexChanged(object sender, EventArgs e)
         {
+            // Clearing the picker for a new load leaves it with no selection.
+            if (SedesPicker.SelectedIndex == -1)
+                return;
             _vm.SelectedSede = _vm.Sedes[SedesPicker.SelectedIndex];
             _vm.BuscarSesiones();
         }
 
         private void SesionesPicker_OnSelectedIndexChanged(object sender, EventArgs e)
         {
+            if (SesionesPicker.SelectedIndex == -1)
+                return;
             _vm.SelectedSesion = _vm.Sesiones[SesionesPicker.SelectedIndex];
         }
 
