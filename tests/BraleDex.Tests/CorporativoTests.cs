@@ -83,6 +83,9 @@ namespace BraleDex.Tests
             phone.Execute("back"); // leaves the address search without choosing
             Assert.Contains("Destin / Paseo de la Reforma 50, Polanco, CDMX", phone.Execute("show"));
             phone.Toca("Cambiar dirección");
+            phone.Toca("flecha"); // its back arrow closes it too
+            Assert.StartsWith("VehiculoServicioPage", phone.Execute("show"));
+            phone.Toca("Cambiar dirección");
             phone.Escribe("search_bar", "Torre Latino");
             Espera(phone, "row: Torre Latinoamericana");
             phone.Toca("row: Torre Latinoamericana");

@@ -91,6 +91,8 @@ namespace BraleDex.ViewModel
 
                 };
 
+                // Opened modally: its header's arrow closes it the same way.
+                page.FindByName<Views.Common.MainLabelNavigation>("navegacion").IsModal = true;
                 await this.Navigation.PushModalAsync(page);
 
             }
