@@ -23,7 +23,7 @@ namespace StandInDevice
 {
     public sealed class Phone : IDisposable
     {
-        public const string Help = "commands: show, tap N, type N text, pick N index, back, answer text, push key=value ..., notification ID, photo path, scan text, quit\n";
+        public const string Help = "commands: show, tap N, type N text, pick N index, pull N, back, answer text, push key=value ..., notification ID, photo path, scan text, quit\n";
         readonly StringBuilder _output = new StringBuilder();
         readonly NotificationManager _notifications;
         readonly int _wait;
@@ -88,6 +88,9 @@ namespace StandInDevice
                         break;
                     case "pick":
                         OnControl(rest, Pick);
+                        break;
+                    case "pull":
+                        OnControl(rest, Pull);
                         break;
                     case "back":
                         Platform.Run(Back);
@@ -267,6 +270,7 @@ namespace StandInDevice
                 }
                 var tappable = IsTappable(child);
                 if (tappable || child is InputView || child is Picker || child is DatePicker || child is TimePicker || child is Stepper || child is GoogleMap || child is Carousel || child is WebView
+                    || child is ListView list && list.IsPullToRefreshEnabled
                     || (!folded && child is Label && !string.IsNullOrEmpty(Text(child))))
                 {
                     controls.Add(child);
@@ -328,6 +332,9 @@ namespace StandInDevice
                 case Carousel carousel:
                     var cards = carousel.ItemsSource?.Cast<object>().Count() ?? 0;
                     value = cards == 0 ? "no cards" : "card " + (carousel.Position + 1) + " of " + cards;
+                    break;
+                case ListView list:
+                    value = list.IsRefreshing ? "refreshing" : "pull to refresh";
                     break;
                 case TextCell cell:
                     value = cell.Text + (string.IsNullOrEmpty(cell.Detail) ? string.Empty : " / " + cell.Detail);
@@ -538,6 +545,22 @@ namespace StandInDevice
                 default:
                     Write("pick takes an option number for a list or a carousel, a date or a time");
                     break;
+            }
+        }
+
+        /// <summary>
+        /// A list's pull to refresh, as Android's swipe does it: the list shows that it is
+        /// refreshing and runs its RefreshCommand.
+        /// </summary>
+        void Pull(Element e, string _)
+        {
+            if (e is ListView list)
+            {
+                ((IListViewController)list).SendRefreshing();
+            }
+            else
+            {
+                Write("pull takes a list that refreshes");
             }
         }
 
