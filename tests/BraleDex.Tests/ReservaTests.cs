@@ -82,6 +82,9 @@ namespace BraleDex.Tests
             viajes = phone.Execute("show");
             Assert.Contains("/ 10:00", viajes);
             Assert.DoesNotContain("/ 12:00", viajes);
+            Stub("viajes/salieron", correo); // pulled, the past list shows the trip that has left
+            phone.Execute("pull " + Pantalla.Numero(viajes, "ListViewEspera"));
+            Assert.Contains("/ 12:00", phone.Execute("show"));
             phone.Dispose();
         }
 

@@ -267,7 +267,7 @@ namespace BraleDex.Views
             this.ListViewEspera.SetBinding(ListView.IsRefreshingProperty, "IsLoading");
             this.ListViewEspera.ItemTapped += ListViewEspera_OnItemTapped;
             this.ListViewEspera.SetBinding(ListView.ItemsSourceProperty, "Finalizados");
-            this.ListViewEspera.SetBinding(ListView.RefreshCommandProperty, "BuscarFinalizadosCommand");
+            this.ListViewEspera.SetBinding(ListView.RefreshCommandProperty, "BuscarCommand");
             this.ListFinalizados.Children.Add(this.ListViewEspera);
             this.LabelListViajesPasados = new Label
             {
