@@ -30,6 +30,8 @@ namespace Xamarin
         /// </summary>
         static async Task<IEnumerable<string>> AddressesAsync(Forms.GoogleMaps.Position position)
         {
+            // The platform's geocoder answers later, never within the call that asks it.
+            await Task.Yield();
             var server = Environment.GetEnvironmentVariable("BRALEDEX_SERVER");
             if (string.IsNullOrWhiteSpace(server))
                 server = "http://localhost:5080/";
