@@ -133,6 +133,18 @@ namespace BraleDex.Tests
             Assert.Contains(Es ? "Error: Código no válido." : "Error: Invalid code.", phone.Execute("show"));
             Assert.IsType<QrLectorPage>(Platform.Current.VisiblePage);
             phone.Execute("answer OK");
+
+            // Another venue, then another event: what the pickers no longer show is not sent.
+            phone.Execute($"pick {sede} 1"); // Centro has no sessions: the code goes with none
+            Espera(phone, "(Seleccione una Sesión)  options: \n");
+            phone.Escribe("TxtCode", "EXPO-0001");
+            Assert.Contains("[alert] Lector QR: Acceso autorizado (OK)", phone.Toca("TxtCode"));
+            phone.Execute("answer OK");
+            phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "EventosPicker")} 1");
+            Espera(phone, "(Seleccione la sede)  options: " + sedes[1]);
+            phone.Escribe("TxtCode", "FORO-0001");
+            Assert.Contains(Es ? "Debe seleccionar una sede." : "You must select a venue", phone.Toca("TxtCode"));
+            phone.Execute("answer OK");
         }
 
         [Fact]

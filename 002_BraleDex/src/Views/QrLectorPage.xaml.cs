@@ -94,9 +94,12 @@ namespace BraleDex.Views
 
         private void SedesPicker_OnSelectedIndexChanged(object sender, EventArgs e)
         {
-            // Clearing the picker for a new load leaves it with no selection.
+            // Clearing the picker for a new load leaves it, and the view model, with no venue.
             if (SedesPicker.SelectedIndex == -1)
+            {
+                _vm.SelectedSede = null;
                 return;
+            }
             _vm.SelectedSede = _vm.Sedes[SedesPicker.SelectedIndex];
             _vm.BuscarSesiones();
         }
@@ -104,7 +107,10 @@ namespace BraleDex.Views
         private void SesionesPicker_OnSelectedIndexChanged(object sender, EventArgs e)
         {
             if (SesionesPicker.SelectedIndex == -1)
+            {
+                _vm.SelectedSesion = null;
                 return;
+            }
             _vm.SelectedSesion = _vm.Sesiones[SesionesPicker.SelectedIndex];
         }
 
