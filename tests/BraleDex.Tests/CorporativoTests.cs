@@ -112,9 +112,10 @@ namespace BraleDex.Tests
 
             // The first event, the second, the first again: the venues are those of the event picked.
             var sedes = Es ? new[] { "0 Sede Reforma, 1 Sede Centro\n", "0 Sede Coyoacán\n" } : new[] { "0 Reforma venue, 1 Downtown venue\n", "0 Coyoacán venue\n" };
+            var eventos = Pantalla.Numero(phone.Execute("show"), "EventosPicker");
             foreach (var evento in new[] { 0, 1, 0 })
             {
-                phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "EventosPicker")} {evento}");
+                phone.Execute($"pick {eventos} {evento}");
                 Espera(phone, "(Seleccione la sede)  options: " + sedes[evento]);
             }
             var sede = Pantalla.Numero(phone.Execute("show"), "SedesPicker");
@@ -140,7 +141,7 @@ namespace BraleDex.Tests
             phone.Escribe("TxtCode", "EXPO-0001");
             Assert.Contains("[alert] Lector QR: Acceso autorizado (OK)", phone.Toca("TxtCode"));
             phone.Execute("answer OK");
-            phone.Execute($"pick {Pantalla.Numero(phone.Execute("show"), "EventosPicker")} 1");
+            phone.Execute($"pick {eventos} 1");
             Espera(phone, "(Seleccione la sede)  options: " + sedes[1]);
             phone.Escribe("TxtCode", "FORO-0001");
             Assert.Contains(Es ? "Debe seleccionar una sede." : "You must select a venue", phone.Toca("TxtCode"));
