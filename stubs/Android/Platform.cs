@@ -34,6 +34,7 @@ namespace Xamarin.Forms.Platform.Android
 
         static int s_requests;
         static long s_lastResponse;
+        static int s_waiting = int.MaxValue;
 
         /// <summary>
         /// Counts the app's HTTP requests in flight, so the phone waits for an answer the app
@@ -155,15 +156,24 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Waits until the UI thread has nothing queued, no animation runs and no async handler
-        /// is still working (unless it waits for an open alert), or until the time is up.
+        /// is still working (unless it waits for an open alert), or until the time is up. Work on
+        /// the thread pool counts too, since an answer is read and parsed there before the app
+        /// hands it to the UI thread; the fewest pool threads ever seen at work are those that
+        /// wait for good (a test runner's), and they do not count. A look that comes late means
+        /// the whole process was held (a collection, a CPU quota), so the quiet time starts again.
         /// </summary>
         public static void WaitIdle(int maxMilliseconds = 10000)
         {
             var start = Environment.TickCount64;
-            while (Environment.TickCount64 - start < maxMilliseconds)
+            long last = start, held = 0;
+            for (var now = start; now - start < maxMilliseconds; last = now, now = Environment.TickCount64)
             {
-                var busy = UiThread.Busy || AndroidTicker.Running || s_requests > 0 || (UiThread.PendingAsync > 0 && OpenDialog == null);
-                if (!busy && Environment.TickCount64 - Math.Max(UiThread.LastActivity, s_lastResponse) >= 50)
+                held = now - last > 40 ? now : held;
+                ThreadPool.GetMaxThreads(out var pool, out _);
+                ThreadPool.GetAvailableThreads(out var free, out _);
+                s_waiting = Math.Min(s_waiting, pool - free);
+                var busy = pool - free > s_waiting || ThreadPool.PendingWorkItemCount > 0 || UiThread.Busy || AndroidTicker.Running || s_requests > 0 || (UiThread.PendingAsync > 0 && OpenDialog == null);
+                if (!busy && now - Math.Max(Math.Max(UiThread.LastActivity, s_lastResponse), held) >= 50)
                 {
                     return;
                 }
