@@ -389,6 +389,7 @@ namespace BraleDex.Server
     public class TarjetaEntrada
     {
         public string CardNumber { get; set; }
+        public string Csc { get; set; }
         public string Token { get; set; }
     }
 

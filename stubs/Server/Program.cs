@@ -453,7 +453,10 @@ api.MapPost("/TarjetaApi", async (HttpContext c) =>
 {
     var e = await Cuerpo<TarjetaEntrada>(c.Request);
     var u = Yo(c);
-    if (e?.Token == null || !st.TokensOpenpay.TryGetValue(e.Token, out var tk) || tk.Usado || tk.Numero != e.CardNumber)
+    // A tokenized card's number and security code never reach this server.
+    if (e?.CardNumber != null || e?.Csc != null)
+        return Err("Los datos de la tarjeta solo viajan al tokenizador.", "Card data only goes to the tokenizer.");
+    if (e?.Token == null || !st.TokensOpenpay.TryGetValue(e.Token, out var tk) || tk.Usado)
         return Err("El token de la tarjeta no es válido.", "The card token is not valid.");
     if (u.Metodos.Count(m => m.IdTipo == Estado.TipoTarjeta) >= 3)
         return Err("Solo puedes registrar tres tarjetas.", "You can only register three cards.");

@@ -136,7 +136,17 @@ namespace BraleDex.Tests
             var detalle = phone.Execute("show");
             Assert.Contains("EstacionNom: Bellas Artes", detalle);
             Assert.Contains("Map map: centre 19.4352,-99.1412 zoom 18.1; pins: Av. Juárez s/n", detalle);
-            Assert.Contains("[open] http://maps.google.com/maps?q=19.4352,-99.1412", phone.Execute("tap " + Pantalla.Numero(detalle, "Map map") + " 19.4352,-99.1412"));
+            // On a phone set to a decimal comma, the query still takes points.
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.GetCultureInfo("es-ES");
+            try
+            {
+                Assert.Contains("[open] http://maps.google.com/maps?q=19.4352,-99.1412", phone.Execute("tap " + Pantalla.Numero(detalle, "Map map") + " 19.4352,-99.1412"));
+                Assert.Contains("[open] http://maps.google.com/maps?q=19.4352,-99.1412", phone.Toca("EstacionDes"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.DefaultThreadCurrentCulture = null;
+            }
             phone.Toca("Cerrar");
             phone.Toca("Seleccionar");
             var horarios = phone.Execute("show");

@@ -50,7 +50,7 @@ namespace BraleDex.Entities
         /// Gives "Hoy" for today and "Mañana" for tomorrow; otherwise the current culture's weekday
         /// name with its first letter raised, such as "lunes" becoming "Lunes".
         /// </summary>
-        public string Dia => Fecha.Date == DateTime.Today ? "Hoy" : (Fecha == DateTime.Today.AddDays(1) ? "Mañana" : FirstCharToUpper(Fecha.Date.ToString("dddd")));
+        public string Dia => Fecha.Date == DateTime.Today ? "Hoy" : (Fecha.Date == DateTime.Today.AddDays(1) ? "Mañana" : FirstCharToUpper(Fecha.Date.ToString("dddd")));
 
         public string FechaText => Fecha.ToString("dd MMM");
 

@@ -69,7 +69,7 @@ namespace BraleDex.Entities
         /// <summary>
         /// Same rule as Asientos.Dia: "Hoy", "Mañana", or a capitalized weekday name.
         /// </summary>
-        public string Dia => Fecha.Date == DateTime.Today ? "Hoy" : (Fecha == DateTime.Today.AddDays(1) ? "Mañana" : FirstCharToUpper(Fecha.Date.ToString("dddd")));
+        public string Dia => Fecha.Date == DateTime.Today ? "Hoy" : (Fecha.Date == DateTime.Today.AddDays(1) ? "Mañana" : FirstCharToUpper(Fecha.Date.ToString("dddd")));
 
         public string FechaText => Fecha.ToString("dd MMM");
 

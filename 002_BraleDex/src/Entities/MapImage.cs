@@ -25,12 +25,12 @@ namespace BraleDex.Entities
 
         /// <summary>
         /// Rebuilt on each call, so later changes to Latitud or Longitud show up. Width comes
-        /// before height, giving "600x200".
+        /// before height, giving "600x200". Coordinates take a decimal point in any culture.
         /// </summary>
         public string GetUri()
         {
             var uri = string
-                .Format("https://maps.googleapis.com/maps/api/staticmap?center={0},{1}&zoom={2}&size={3}x{4}&maptype=roadmap&markers={5},{6}&language=es&region=MX"
+                .Format(System.Globalization.CultureInfo.InvariantCulture, "https://maps.googleapis.com/maps/api/staticmap?center={0},{1}&zoom={2}&size={3}x{4}&maptype=roadmap&markers={5},{6}&language=es&region=MX"
                 , Latitud
                 , Longitud
                 , Zoom

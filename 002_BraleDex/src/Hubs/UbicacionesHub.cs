@@ -19,7 +19,7 @@ namespace BraleDex.Hubs
         public static event EventHandler<CambioUbicacionEventArgs> OnCambioUbicacion = delegate { };
 
         /// <summary>
-        /// async void: callers cannot await the connection or catch its failure.
+        /// async void: callers cannot await the connection; a failed start is caught here.
         /// </summary>
         public static async void Start()
         {
@@ -36,7 +36,16 @@ namespace BraleDex.Hubs
                     // Raised with a null sender since the class is static.
                     OnCambioUbicacion(null, new CambioUbicacionEventArgs(mensaje));
                 });
-                await _hubConnection.Start();
+                try
+                {
+                    await _hubConnection.Start();
+                }
+                catch (Exception)
+                {
+                    // No connection is kept, so the next Start builds a new one.
+                    _hubConnection = null;
+                    _hubProxy = null;
+                }
             }
         }
 

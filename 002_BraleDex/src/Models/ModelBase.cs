@@ -59,8 +59,8 @@ namespace BraleDex.Models
             try
             {
                 // Only values are escaped, so keys must already be URL safe; Convert.ToString of a
-                // bool gives True or False.
-                var queryString = string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value))}"));
+                // bool gives True or False, and numbers take a decimal point in any culture.
+                var queryString = string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value, CultureInfo.InvariantCulture))}"));
 
                 // Without parameters the URI is the controller name alone, so an empty dictionary
                 // sends no question mark.
@@ -127,7 +127,7 @@ namespace BraleDex.Models
 
             try
             {
-                var queryString = parameters == null ? string.Empty : string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value))}"));
+                var queryString = parameters == null ? string.Empty : string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value, CultureInfo.InvariantCulture))}"));
 
                 var uri = string.IsNullOrWhiteSpace(queryString) ? new Uri(Settings.ApiUri + ApiControllerName) : new Uri(Settings.ApiUri + ApiControllerName + "?" + queryString);
                 var content = new StringContent(json, Encoding.UTF8, "application/json");
@@ -171,7 +171,7 @@ namespace BraleDex.Models
 
             try
             {
-                var queryString = parameters == null ? string.Empty : string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value))}"));
+                var queryString = parameters == null ? string.Empty : string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value, CultureInfo.InvariantCulture))}"));
 
                 var uri = string.IsNullOrWhiteSpace(queryString) ? new Uri(Settings.ApiUri + ApiControllerName) : new Uri(Settings.ApiUri + ApiControllerName + "?" + queryString);
                 var content = new StringContent(json, Encoding.UTF8, "application/json");
@@ -216,7 +216,7 @@ namespace BraleDex.Models
 
             try
             {
-                var queryString = string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value))}"));
+                var queryString = string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value, CultureInfo.InvariantCulture))}"));
 
                 var uri = string.IsNullOrWhiteSpace(queryString) ? new Uri(Settings.ApiUri + ApiControllerName) : new Uri(Settings.ApiUri + ApiControllerName + "?" + queryString);
                 var response = await client.DeleteAsync(uri).ConfigureAwait(false);

@@ -43,13 +43,11 @@ namespace BraleDex.Models
 
 			ModelBase<int> model = new ModelBase<int>(ApiControllerName);
 
-			// The token id and device session id travel with the card fields; member names become
-			// the JSON field names.
+			// The token id and device session id stand for the card: its number and security code
+			// went only to the tokenizer. Member names become the JSON field names.
 			return await model.PostAsync(new
 			{
 				tarjeta.IdTarjeta,
-				tarjeta.CardNumber,
-				tarjeta.Csc,
 				tarjeta.ExpiresMonth,
 				tarjeta.ExpireYear,
 				tarjeta.PaymentType,

@@ -161,10 +161,10 @@ namespace BraleDex.ViewModel
                    {
                        IsLoading = true;
 
-                       ChangePasswordModel rest = new ChangePasswordModel();
+                       RecoverPasswordModel rest = new RecoverPasswordModel();
 
-                       // The current Password field value is what gets sent for the reset.
-                       var result = await rest.PostAsync(Password);
+                       // The login field's e-mail identifies the account whose password is reset.
+                       var result = await rest.PostAsync(Login);
 
                        if (result.Error)
                        {

@@ -87,11 +87,11 @@ namespace BraleDex.ViewModel
             }
             IsLoading = true;
             var model = new Models.NotificacionesModel();
+            var lista = Notificaciones;
 
             RootObject<List<Notificaciones>> result = await model.GetListAsync(Pagina, 10);
-            // Checked before result.Error, so an error response with a null Result throws here
-            // instead of showing the alert.
-            if (result.Result.Count == 0)
+            // An error response, whose Result may be null, goes on to the alert below.
+            if (!result.Error && result.Result.Count == 0)
             {
                 Notificacion = true;
                 IsLoading = false;
@@ -99,6 +99,14 @@ namespace BraleDex.ViewModel
             }
             Device.BeginInvokeOnMainThread(async () =>
             {
+                // A pull-to-refresh during this load replaced the list: this page is dropped and
+                // the first page loads instead.
+                if (lista != Notificaciones)
+                {
+                    IsLoading = false;
+                    await Buscar();
+                    return;
+                }
                 if (result.Error)
                 {
                     await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Error", result.ErrorDescription, "OK");

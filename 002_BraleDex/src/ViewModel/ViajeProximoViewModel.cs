@@ -73,6 +73,7 @@ namespace BraleDex.ViewModel
             RaisePropertyChanged("Estaciones");
             this.Progreso = 0.5;
             RaisePropertyChanged("Progreso");
+            this.IsLoading = false;
         }
 
         /// <summary>

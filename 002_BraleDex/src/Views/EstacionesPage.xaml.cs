@@ -168,9 +168,9 @@ namespace BraleDex.Views
                                       $"http://maps.google.com/maps";
                               });
 
-            // The query is latitude,longitude from the last station opened; decimal formatting
-            // follows the current culture.
-            Device.OpenUri(new Uri($"{uri}?q={_latitud},{_longitud}"));
+            // The query is latitude,longitude from the last station opened, with a decimal point
+            // in any culture.
+            Device.OpenUri(new Uri(FormattableString.Invariant($"{uri}?q={_latitud},{_longitud}")));
         }
 
         private void GradientButtonSec_OnClicked(object sender, EventArgs e)
@@ -236,7 +236,7 @@ namespace BraleDex.Views
                                       $"http://maps.google.com/maps";
                               });
 
-            Device.OpenUri(new Uri($"{uri}?q={_latitud},{_longitud}"));
+            Device.OpenUri(new Uri(FormattableString.Invariant($"{uri}?q={_latitud},{_longitud}")));
         }
     }
 }

@@ -68,16 +68,15 @@ namespace BraleDex.Views
 
         private async void Map_CameraIdled(object sender, CameraIdledEventArgs e)
         {
-            // Keep the zoom at no less than _minZoomLevel. This move happens before unsubscribing,
-            // so it can raise CameraIdled once more.
-            if (map.CameraPosition.Zoom < _minZoomLevel)
-            {
-                await map.MoveCamera(CameraUpdateFactory.NewPositionZoom(new Position(map.CameraPosition.Target.Latitude, map.CameraPosition.Target.Longitude), _minZoomLevel));
-            }
             // Unsubscribe while the handler runs, so that MoveCamera and the location updates
             // below cannot raise CameraIdled again and re-enter this method. The handler
             // subscribes again at the end.
             map.CameraIdled -= Map_CameraIdled;
+            // Keep the zoom at no less than _minZoomLevel.
+            if (map.CameraPosition.Zoom < _minZoomLevel)
+            {
+                await map.MoveCamera(CameraUpdateFactory.NewPositionZoom(new Position(map.CameraPosition.Target.Latitude, map.CameraPosition.Target.Longitude), _minZoomLevel));
+            }
 
             if (_vm.IsSelectedDestino || _vm.IsSelectedOrigen)
             {
@@ -472,14 +471,16 @@ namespace BraleDex.Views
                 return;
             }
 
-            // Each point must fall inside a hole of the polygon currently drawn before a route
-            // search is allowed.
+            // Each point must fall inside a hole of its own type's polygon, drawn just before its
+            // test, before a route search is allowed.
+            AreaOrigen(TipoUbicacion.Origen);
             if (!FindPoint(_vm.UbicacionOrigen.Latitud, _vm.UbicacionOrigen.Longitud) || _vm.UbicacionOrigen.Latitud == 0)
             {
                 await Application.Current.MainPage.DisplayAlert(resmgr.GetString("Error", ci), resmgr.GetString("UbicacionOrigenNoSeEncuentraDentroDeLaZona", ci), resmgr.GetString("Ok", ci));
                 return;
             }
 
+            AreaOrigen(TipoUbicacion.Destino);
             if (!FindPoint(_vm.UbicacionDestino.Latitud, _vm.UbicacionDestino.Longitud) || _vm.UbicacionDestino.Latitud == 0)
             {
                 await Application.Current.MainPage.DisplayAlert(resmgr.GetString("Error", ci), resmgr.GetString("UbicacionDestinoNoSeEncuentraDentroDeLaZona", ci), resmgr.GetString("Ok", ci));

@@ -223,9 +223,10 @@ namespace BraleDex.Views.Common
                 TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
                 tapGestureRecognizer.Tapped += (s, e) =>
                 {
-                    // Assumes the page's T is Caracteristica; any other item type makes this cast
-                    // fail when the info area is tapped.
-                    Caracteristica caracteristica = ((WrappedSelection<Caracteristica>)BindingContext).Item;
+                    // Only a Caracteristica has a description to show; other item types show none.
+                    Caracteristica caracteristica = (BindingContext as WrappedSelection<Caracteristica>)?.Item;
+                    if (caracteristica == null)
+                        return;
                     Xamarin.Forms.Application.Current.MainPage.DisplayAlert(caracteristica.Nombre, caracteristica.Descripcion, "Ok");
                 };
                 layout.GestureRecognizers.Add(tapGestureRecognizer);

@@ -46,6 +46,14 @@ namespace BraleDex.Views.Common
                     items = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Estacion>>(Steps);
 
 
+                // Se quitan las filas y estaciones anteriores; el camion se queda
+                RowDefinitions.Clear();
+                foreach (var vista in new List<View>(Children))
+                {
+                    if (vista != Camion)
+                        Children.Remove(vista);
+                }
+
                 if (items != null)
                 {
                     //Total de elementos
