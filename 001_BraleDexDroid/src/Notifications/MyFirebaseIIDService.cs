@@ -40,10 +40,17 @@ namespace BraleDex.Droid.Notifications
             List<string> templateCategories = new List<string>();
             templateCategories.Add(BraleDex.Entities.Settings.DeviceId);
 
-            // Unlike unregister, a failure here is not caught.
-            var registrationId = hub.Register(token, templateCategories.ToArray()).RegistrationId;
+            // A failed registration is logged too, so the service goes on running.
+            try
+            {
+                var registrationId = hub.Register(token, templateCategories.ToArray()).RegistrationId;
 
-            Log.Debug(TAG, "Successful registration of ID " + registrationId);
+                Log.Debug(TAG, "Successful registration of ID " + registrationId);
+            }
+            catch (System.Exception ex)
+            {
+                Log.Error(TAG, ex.Message);
+            }
         }
     }
 }

@@ -25,7 +25,7 @@ namespace BraleDex.Droid.Renderers
             if (e.OldElement == null)
             {
                 // This will enable your renderer to draw shapes
-                if (Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.JellyBeanMr2)
+                if (Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.JellyBeanMr2)
                 {
                     // Hardware layers do not clip to paths on older versions, so drawing is forced
                     // into software.

@@ -17,7 +17,8 @@ namespace BraleDex.Droid.Renderers
         {
             base.OnElementChanged(e);
 
-            if(Control != null)
+            // The control is kept for a new element, so its handler is added once.
+            if(Control != null && e.OldElement == null)
             {
                 // Ellipsis and line limit are reapplied on every layout change, so changes to
                 // MaxLines show after the next layout.

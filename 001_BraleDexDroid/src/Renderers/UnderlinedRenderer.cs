@@ -21,9 +21,8 @@ namespace BraleDex.Droid.Renderers
             // Labels whose IsUnderlined is false keep their default paint flags.
             if (Control != null && Element != null && ((Views.Common.Underlined)Element).IsUnderlined)
             {
-                // This assignment replaces all other paint flags rather than adding underline to
-                // them.
-                Control.PaintFlags = PaintFlags.UnderlineText;
+                // Underline is added to the paint flags already set, such as anti-aliasing.
+                Control.PaintFlags |= PaintFlags.UnderlineText;
             }
         }
     }

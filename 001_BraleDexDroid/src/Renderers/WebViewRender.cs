@@ -21,21 +21,26 @@ namespace BraleDex.Droid.Renderers
                 // Gives shared code a way to run script and await its result as a string.
                 hybridWebView.EvaluateJavascript = async (js) =>
                 {
-                    var reset = new ManualResetEvent(false);
+                    using var reset = new ManualResetEvent(false);
                     var response = string.Empty;
 
                     // WebView script calls must be made on the main thread.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        Control?.EvaluateJavascript(js, new JavascriptCallback(r =>
+                        // With no native control there is no script to run: the result is empty.
+                        if (Control == null)
+                        {
+                            reset.Set();
+                            return;
+                        }
+                        Control.EvaluateJavascript(js, new JavascriptCallback(r =>
                         {
                             response = r;
                             reset.Set();
                         }));
                     });
 
-                    // The wait runs on a pool thread so the caller's thread is not blocked; if
-                    // Control is null the callback never fires and this wait never ends.
+                    // The wait runs on a pool thread so the caller's thread is not blocked.
                     await Task.Run(() =>
                     {
                         reset.WaitOne();
