@@ -69,8 +69,12 @@ namespace BraleDex
                             Command.Execute(CommandParameter);
                         }
 
-                        // Clicked fires even without a Command, after it when both are set.
-                        Clicked?.Invoke(this, EventArgs.Empty);
+                        // Clicked fires even without a Command, after it when both are set, and
+                        // only while the button is still enabled.
+                        if (IsEnabled)
+                        {
+                            Clicked?.Invoke(this, EventArgs.Empty);
+                        }
                     }
                 });
             };

@@ -6,7 +6,7 @@ namespace BraleDex
 {
     public partial class GradientButtonSec : Grid
     {
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create<GradientButton, ICommand>(p => p.Command, default(ICommand), BindingMode.TwoWay);
+        public static readonly BindableProperty CommandProperty = BindableProperty.Create<GradientButtonSec, ICommand>(p => p.Command, default(ICommand), BindingMode.TwoWay);
 
         public static readonly BindableProperty CommandParameterProperty =
             BindableProperty.Create<GradientButtonSec, object>(p => p.CommandParameter, default(object), BindingMode.TwoWay);
@@ -50,7 +50,10 @@ namespace BraleDex
                             Command.Execute(CommandParameter);
                         }
 
-                        Clicked?.Invoke(this, EventArgs.Empty);
+                        if (IsEnabled)
+                        {
+                            Clicked?.Invoke(this, EventArgs.Empty);
+                        }
                     }
                 });
             };

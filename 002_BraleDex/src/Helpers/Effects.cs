@@ -68,7 +68,7 @@ namespace BraleDex.Helpers
                 return;
 
             // Setting the default, false or 0, removes the first matching effect; any other value
-            // adds a new instance, so two non-default values in a row attach two.
+            // adds an instance when the view has none, so one effect of a kind is attached.
             if (object.Equals(newValue, default(TProp)))
             {
                 var effect = view.Effects.FirstOrDefault(e => e is TEffect);
@@ -76,7 +76,7 @@ namespace BraleDex.Helpers
                     return;
                 view.Effects.Remove(effect);
             }
-            else
+            else if (!view.Effects.Any(e => e is TEffect))
                 view.Effects.Add(new TEffect());
         }
 

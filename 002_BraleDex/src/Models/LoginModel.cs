@@ -42,7 +42,7 @@ namespace BraleDex.Models
 
             var res = new RootObject<int>();
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.Timeout = TimeSpan.FromSeconds(10);
             // Only user and password are escaped; platform, registration, device, model and
             // version values go into the form body raw, so an ampersand or equals sign in them
@@ -58,7 +58,7 @@ namespace BraleDex.Models
                 // An invalid TokenUri throws here and is reported through the catch block as
                 // ex.Message.
                 var uri = new Uri(Settings.TokenUri);
-                var response = await client.PostAsync(uri, content);
+                using var response = await client.PostAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -104,20 +104,19 @@ namespace BraleDex.Models
         public async Task<RootObject<bool>> LogOutAsync()
         {
             var res = new RootObject<bool>();
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", Settings.Token);
             try
             {
                 var uri = Settings.ApiUri + "LogOutApi" + "?deviceId=" + Settings.DeviceId;
 
-                var response = await client.PostAsync(uri, null);
+                using var response = await client.PostAsync(uri, null);
 
                 if (response.IsSuccessStatusCode)
                 {
                     var body = await response.Content.ReadAsStringAsync();
-                    // If the body deserializes to null, the next line throws and the catch turns
-                    // it into an error message.
-                    res = Newtonsoft.Json.JsonConvert.DeserializeObject<RootObject<bool>>(body);
+                    // An empty body keeps the result without error.
+                    res = Newtonsoft.Json.JsonConvert.DeserializeObject<RootObject<bool>>(body) ?? res;
 
                     // Any language other than Spanish shows the English server message.
                     if (_cultureInfo.TwoLetterISOLanguageName != "es")

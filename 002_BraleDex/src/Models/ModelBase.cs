@@ -46,9 +46,8 @@ namespace BraleDex.Models
         {
             var res = new RootObject<T>();
 
-            // A new HttpClient per call; with many calls this can exhaust sockets, so keep the
-            // count of calls per screen low.
-            HttpClient client = new HttpClient
+            // A new HttpClient per call, released with its response when the call ends.
+            using HttpClient client = new HttpClient
             {
                 MaxResponseContentBufferSize = MaxResponseContentBufferSize
             };
@@ -67,7 +66,7 @@ namespace BraleDex.Models
                 var uri = string.IsNullOrWhiteSpace(queryString) ? new Uri(Settings.ApiUri + ApiControllerName) : new Uri(Settings.ApiUri + ApiControllerName + "?" + queryString);
                 // ConfigureAwait false means the rest may run off the UI thread; callers must
                 // marshal UI updates.
-                var response = await client.GetAsync(uri).ConfigureAwait(false);
+                using var response = await client.GetAsync(uri).ConfigureAwait(false);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -112,7 +111,7 @@ namespace BraleDex.Models
         {
             var res = new RootObject<T>();
 
-            HttpClient client = new HttpClient
+            using HttpClient client = new HttpClient
             {
                 MaxResponseContentBufferSize = MaxResponseContentBufferSize
             };
@@ -131,14 +130,14 @@ namespace BraleDex.Models
 
                 var uri = string.IsNullOrWhiteSpace(queryString) ? new Uri(Settings.ApiUri + ApiControllerName) : new Uri(Settings.ApiUri + ApiControllerName + "?" + queryString);
                 var content = new StringContent(json, Encoding.UTF8, "application/json");
-                var response = await client.PostAsync(uri, content);
+                using var response = await client.PostAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)
                 {
                     var body = await response.Content.ReadAsStringAsync();
-                    // Unlike GetAsync there is no null check and no language switch, so an empty
-                    // body returns null to the caller.
-                    res = JsonConvert.DeserializeObject<RootObject<T>>(body);
+                    // Unlike GetAsync there is no language switch; an empty body keeps the
+                    // result without error.
+                    res = JsonConvert.DeserializeObject<RootObject<T>>(body) ?? res;
                 }
                 else
                 {
@@ -159,7 +158,7 @@ namespace BraleDex.Models
         public async Task<RootObject<T>> PutAsync(object data, Dictionary<string, object> parameters = null)
         {
             var res = new RootObject<T>();
-            HttpClient client = new HttpClient
+            using HttpClient client = new HttpClient
             {
                 MaxResponseContentBufferSize = MaxResponseContentBufferSize
             };
@@ -175,13 +174,13 @@ namespace BraleDex.Models
 
                 var uri = string.IsNullOrWhiteSpace(queryString) ? new Uri(Settings.ApiUri + ApiControllerName) : new Uri(Settings.ApiUri + ApiControllerName + "?" + queryString);
                 var content = new StringContent(json, Encoding.UTF8, "application/json");
-                var response = await client.PutAsync(uri, content);
+                using var response = await client.PutAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)
                 {
                     var body = await response.Content.ReadAsStringAsync();
-                    // Same null risk as PostAsync: an empty success body returns null.
-                    res = JsonConvert.DeserializeObject<RootObject<T>>(body);
+                    // As in PostAsync, an empty success body keeps the result without error.
+                    res = JsonConvert.DeserializeObject<RootObject<T>>(body) ?? res;
                 }
                 else
                 {
@@ -207,7 +206,7 @@ namespace BraleDex.Models
         {
             var res = new RootObject<T>();
 
-            HttpClient client = new HttpClient
+            using HttpClient client = new HttpClient
             {
                 MaxResponseContentBufferSize = MaxResponseContentBufferSize
             };
@@ -219,7 +218,7 @@ namespace BraleDex.Models
                 var queryString = string.Join("&", parameters.Select(kvp => $"{kvp.Key}={Uri.EscapeDataString(Convert.ToString(kvp.Value, CultureInfo.InvariantCulture))}"));
 
                 var uri = string.IsNullOrWhiteSpace(queryString) ? new Uri(Settings.ApiUri + ApiControllerName) : new Uri(Settings.ApiUri + ApiControllerName + "?" + queryString);
-                var response = await client.DeleteAsync(uri).ConfigureAwait(false);
+                using var response = await client.DeleteAsync(uri).ConfigureAwait(false);
 
                 if (response.IsSuccessStatusCode)
                 {

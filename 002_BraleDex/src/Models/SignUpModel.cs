@@ -20,7 +20,7 @@ namespace BraleDex.Models
         public async Task<RootObject<int>> PostAsync(SignUpUser user)
         {
             RootObject<int> res = new RootObject<int>();
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
 
             // Responses over 256000 bytes fail and end in the catch block as an error.
             client.MaxResponseContentBufferSize = 256000;
@@ -34,7 +34,7 @@ namespace BraleDex.Models
                 string uri = $"{Settings.ApiUri}{"SingnUpApi"}";
 
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
-                var response = await client.PostAsync(uri, content);
+                using var response = await client.PostAsync(uri, content);
 
                 if (response.IsSuccessStatusCode)
                 {

@@ -128,6 +128,10 @@ namespace BraleDex.ViewModel
 
         public async Task GuardarViaje()
         {
+            // Seats that failed to load (their error was shown) leave nothing to book.
+            if (Asientos == null || CaracteristicaSelection == null)
+                return;
+
             List<int> necesidadesEspeciales = new List<int>();
             if (CaracteristicaSelection.CaracteristicasSeleccionadas != null)
                 necesidadesEspeciales = CaracteristicaSelection.CaracteristicasSeleccionadas.Select(x => x.IdCaracteristica).ToList();
@@ -157,7 +161,7 @@ namespace BraleDex.ViewModel
                     }
                     else if (resultPayPal.Status == PayPalStatus.Successful)
                     {
-                        EditarPayPal(Metodo.IdMetodoPago.GetValueOrDefault(), resultPayPal.ServerResponse.Response.Code);
+                        await EditarPayPal(Metodo.IdMetodoPago.GetValueOrDefault(), resultPayPal.ServerResponse.Response.Code);
                     }
                 }
                 else
@@ -217,7 +221,7 @@ namespace BraleDex.ViewModel
                                                                              resmgr.GetString("No", ci));
                 if (answer)
                 {
-                    GuardarViaje();
+                    await GuardarViaje();
                 }
             });
 

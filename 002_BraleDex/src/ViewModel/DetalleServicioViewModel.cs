@@ -39,9 +39,9 @@ namespace BraleDex.ViewModel
         public async Task Buscar()
         {
             IsLoading = true;
-            // A new collection on every search, so repeated searches never append to stale
-            // results.
-            Transportes = new ObservableCollection<TransporteServicio>();
+            // A new collection on every search, filled by this search alone, so repeated searches
+            // never append to stale results.
+            var transportes = Transportes = new ObservableCollection<TransporteServicio>();
 
             ServicioCorporativoModel model = new ServicioCorporativoModel();
 
@@ -56,7 +56,7 @@ namespace BraleDex.ViewModel
                 {
                     foreach (var e in result.Result)
                     {
-                        Transportes.Add(e);
+                        transportes.Add(e);
                     }
                 }
                 // Raised even on error, so the bound views refresh Servicio and the emptied list

@@ -77,10 +77,8 @@ namespace BraleDex.ViewModel
                 }
                 else
                 {
-                    if (result.Result.Any(x => x.IsPaypal))
-                    {
-                        HasPayPal = true;
-                    }
+                    // Follows the reloaded list, so a deleted PayPal account no longer counts.
+                    HasPayPal = result.Result.Any(x => x.IsPaypal);
                     foreach (var pago in result.Result)
                     {
                         MetodosPago.Add(pago);

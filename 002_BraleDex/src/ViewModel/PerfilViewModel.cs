@@ -105,7 +105,8 @@ namespace BraleDex.ViewModel
             using (var memoryStream = new MemoryStream())
             {
                 int count = 0;
-                file.GetStream().CopyTo(memoryStream);
+                using (var foto = file.GetStream())
+                    foto.CopyTo(memoryStream);
                 imag = memoryStream.ToArray();
                 // Retries the copy up to 10 times, waiting 1 second after each retry, while the
                 // bytes are still empty, since the file may not yet be written; at most about 10
@@ -114,18 +115,19 @@ namespace BraleDex.ViewModel
                 {
                     if (imag.Count() == 0)
                     {
-                        file.GetStream().CopyTo(memoryStream);
+                        using (var foto = file.GetStream())
+                            foto.CopyTo(memoryStream);
                         imag = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
                     count++;
                 }
             }
-            // The bytes go into the profile for upload on save; the preview uses its own stream
-            // over the same array.
+            file.Dispose();
+            // The bytes go into the profile for upload on save; the preview gets a new stream
+            // over the same array each time it reads.
             User.Foto = imag;
-            var stream = new MemoryStream(imag);
-            Image = ImageSource.FromStream(() => stream);
+            Image = ImageSource.FromStream(() => new MemoryStream(imag));
         }
 
         public async Task PickPicture()
@@ -154,22 +156,24 @@ namespace BraleDex.ViewModel
             using (var memoryStream = new MemoryStream())
             {
                 int count = 0;
-                file.GetStream().CopyTo(memoryStream);
+                using (var foto = file.GetStream())
+                    foto.CopyTo(memoryStream);
                 imag = memoryStream.ToArray();
                 while (count < 10)
                 {
                     if (imag.Count() == 0)
                     {
-                        file.GetStream().CopyTo(memoryStream);
+                        using (var foto = file.GetStream())
+                            foto.CopyTo(memoryStream);
                         imag = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
                     count++;
                 }
             }
+            file.Dispose();
             User.Foto = imag;
-            var stream = new MemoryStream(imag);
-            Image = ImageSource.FromStream(() => stream);
+            Image = ImageSource.FromStream(() => new MemoryStream(imag));
         }
 
         /// <summary>

@@ -36,7 +36,8 @@ namespace BraleDex.ViewModel
         public async Task Buscar()
         {
             IsLoading = true;
-            Servicios = new ObservableCollection<ServicioCorporativo>();
+            // Each search fills its own list, so an earlier search still pending adds nothing to it.
+            var servicios = Servicios = new ObservableCollection<ServicioCorporativo>();
 
             var model = new ServicioCorporativoModel();
             var result = await model.GetListAsync();
@@ -51,7 +52,7 @@ namespace BraleDex.ViewModel
                 {
                     foreach (var s in result.Result)
                     {
-                        Servicios.Add(s);
+                        servicios.Add(s);
                     }
                 }
                 RaisePropertyChanged("Servicios");

@@ -128,7 +128,8 @@ namespace BraleDex.ViewModel
 			using (var memoryStream = new MemoryStream())
 			{
 				int count = 0;
-				file.GetStream().CopyTo(memoryStream);
+				using (var foto = file.GetStream())
+					foto.CopyTo(memoryStream);
 				ImageBites = memoryStream.ToArray();
 
 				// Re-reads the stream while the copy came back empty, pausing one second per
@@ -138,19 +139,19 @@ namespace BraleDex.ViewModel
 				{
 					if (ImageBites.Count() == 0)
 					{
-						file.GetStream().CopyTo(memoryStream);
+						using (var foto = file.GetStream())
+							foto.CopyTo(memoryStream);
 						ImageBites = memoryStream.ToArray();
 						await Task.Delay(1000);
 					}
 					count++;
 				}
 			}
+			file.Dispose();
 			User.Foto = ImageBites;
 
-			// The stream is created once and handed out by the lambda, so the same stream object
-			// is returned each time the source is read.
-			Stream stream = new MemoryStream(ImageBites);
-			ImageSource image = ImageSource.FromStream(() => stream);
+			// Each read of the source gets a new stream over the same bytes.
+			ImageSource image = ImageSource.FromStream(() => new MemoryStream(ImageBites));
 
             Image = image;
 
@@ -187,7 +188,8 @@ namespace BraleDex.ViewModel
 			using (var memoryStream = new MemoryStream())
 			{
 				int count = 0;
-				file.GetStream().CopyTo(memoryStream);
+				using (var foto = file.GetStream())
+					foto.CopyTo(memoryStream);
 				ImageBites = memoryStream.ToArray();
 
 				// Same retry as in TakePicture: up to ten passes, one second each while the bytes
@@ -196,17 +198,18 @@ namespace BraleDex.ViewModel
 				{
 					if (ImageBites.Count() == 0)
 					{
-						file.GetStream().CopyTo(memoryStream);
+						using (var foto = file.GetStream())
+							foto.CopyTo(memoryStream);
 						ImageBites = memoryStream.ToArray();
 						await Task.Delay(1000);
 					}
 					count++;
 				}
 			}
+			file.Dispose();
 			User.Foto = ImageBites;
 
-			Stream stream = new MemoryStream(ImageBites);
-			ImageSource image = ImageSource.FromStream(() => stream);
+			ImageSource image = ImageSource.FromStream(() => new MemoryStream(ImageBites));
 			Image = image;
 			CheckPicture = true;
 		}

@@ -414,6 +414,10 @@ namespace BraleDex.Views
                               // b must be east of pt.x
             }
 
+            // An edge with equal longitudes has no slope: it is crossed when it lies east of the point.
+            if (aX == bX)
+                return aX > pX;
+
             // For example, with a=(x0,y0), b=(x2,y2) and the point at y=1: m=1, bee=0 and x=1, so
             // the edge counts only when the point's x is less than 1.
             double m = (aY - bY) / (aX - bX); // Rise over run

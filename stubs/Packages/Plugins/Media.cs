@@ -37,9 +37,9 @@ namespace Plugin.Media.Abstractions
     }
 
     /// <summary>
-    /// A picture on disk; each GetStream opens it anew.
+    /// A picture on disk; each GetStream opens it anew, and it holds nothing open itself.
     /// </summary>
-    public class MediaFile
+    public class MediaFile : IDisposable
     {
         readonly Func<Stream> _streamGetter;
 
@@ -52,6 +52,10 @@ namespace Plugin.Media.Abstractions
         public string Path { get; }
 
         public Stream GetStream() => _streamGetter();
+
+        public void Dispose()
+        {
+        }
     }
 }
 
