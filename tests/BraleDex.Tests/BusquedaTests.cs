@@ -212,7 +212,7 @@ namespace BraleDex.Tests
         /// <summary>
         /// A call to the app's API as the logged-in rider; gives the answer's Result.
         /// </summary>
-        static JsonNode Api(HttpMethod metodo, string ruta, string cuerpo = null)
+        internal static JsonNode Api(HttpMethod metodo, string ruta, string cuerpo = null)
         {
             using var http = new HttpClient();
             var pedido = new HttpRequestMessage(metodo, Servidor.Actual.Base + "api/" + ruta);

@@ -49,11 +49,7 @@ namespace BraleDex.Tests
             Assert.Equal(10, Filas(phone.Execute("show")));
 
             // The session ended on the server: a refresh gets an error answer with no list.
-            using (var http = new HttpClient())
-            {
-                http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", Settings.Token);
-                http.PostAsync(Servidor.Actual.Base + "api/LogOutApi", null).Result.EnsureSuccessStatusCode();
-            }
+            BusquedaTests.Api(HttpMethod.Post, "LogOutApi");
             Platform.Run(() => Platform.Descendants(Platform.Current.VisiblePage).OfType<ListView>().Single().BeginRefresh());
             Platform.WaitIdle();
             Assert.Contains("[alert] Error: Ocurrió un error.", phone.Execute("show"));
