@@ -27,7 +27,7 @@ namespace BraleDex
             ctrl.Text = (string)newValue;
         });
 
-        public static BindableProperty IconTextProperty = BindableProperty.Create("IconText", typeof(string), typeof(GradientButton), string.Empty, BindingMode.TwoWay, null, (bindable, value, newValue) =>
+        public static BindableProperty IconTextProperty = BindableProperty.Create("IconText", typeof(string), typeof(GradientButton), string.Empty, BindingMode.TwoWay, null, (bindable, oldValue, newValue) =>
         {
             var ctrl = (GradientButton)bindable;
             ctrl.IconText = (string)newValue;
@@ -36,7 +36,7 @@ namespace BraleDex
         /// <summary>
         /// Defaults to 14 until set or bound.
         /// </summary>
-        public static BindableProperty IconFontSizeProperty = BindableProperty.Create("IconFontSize", typeof(double), typeof(GradientButton), 14d, BindingMode.TwoWay, null, (bindable, value, newValue) =>
+        public static BindableProperty IconFontSizeProperty = BindableProperty.Create("IconFontSize", typeof(double), typeof(GradientButton), 14d, BindingMode.TwoWay, null, (bindable, oldValue, newValue) =>
         {
             var ctrl = (GradientButton)bindable;
             ctrl.IconFontSize = (double)newValue;

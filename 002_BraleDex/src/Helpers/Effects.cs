@@ -99,9 +99,9 @@ namespace BraleDex.Helpers
             public UnderlineEffect() : base("BraleDex.UnderlineEffect") { }
         }
 
-        public static void SetUnderline(BindableObject view, bool circle)
+        public static void SetUnderline(BindableObject view, bool underline)
         {
-            view.SetValue(UnderlineProperty, circle);
+            view.SetValue(UnderlineProperty, underline);
         }
 
         public static bool GetUnderline(BindableObject view)
@@ -146,9 +146,9 @@ namespace BraleDex.Helpers
 
         public static readonly BindableProperty ShadowSizeProperty;
 
-        public static void SetShadowSize(BindableObject view, double offset)
+        public static void SetShadowSize(BindableObject view, double size)
         {
-            view.SetValue(ShadowSizeProperty, offset);
+            view.SetValue(ShadowSizeProperty, size);
         }
 
         public static double GetShadowSize(BindableObject view)

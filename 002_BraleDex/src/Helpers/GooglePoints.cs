@@ -103,8 +103,8 @@ namespace BraleDex.Helpers
 
             foreach (var point in points)
             {
-                var lat = (int)Math.Round((double)point.Latitude * 1E5);
-                var lng = (int)Math.Round((double)point.Longitude * 1E5);
+                var lat = (int)Math.Round(point.Latitude * 1E5);
+                var lng = (int)Math.Round(point.Longitude * 1E5);
                 encode(lat - lastLat);
                 encode(lng - lastLng);
 

@@ -10,7 +10,7 @@ namespace BraleDex.Helpers
 		protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
 		{
 			// Any item that is not a MetodoPago throws here.
-			var metodoPago = ((MetodoPago)item);
+			var metodoPago = (MetodoPago)item;
 			switch (metodoPago.IdTipo)
 			{
 				case 64:

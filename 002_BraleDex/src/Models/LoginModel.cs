@@ -47,10 +47,10 @@ namespace BraleDex.Models
             // Only user and password are escaped; platform, registration, device, model and
             // version values go into the form body raw, so an ampersand or equals sign in them
             // splits the field.
-            string param = $"username={Uri.EscapeDataString(usuario ?? string.Empty)}&password={Uri.EscapeDataString(contrasena ?? string.Empty)}&grant_type={"password"}&" +
+            string param = $"username={Uri.EscapeDataString(usuario ?? string.Empty)}&password={Uri.EscapeDataString(contrasena ?? string.Empty)}&grant_type=password&" +
                     $"platform={Settings.Platform}&registrationId={Settings.RegistrationId}&deviceId={Settings.DeviceId}&" +
                     $"model={Plugin.DeviceInfo.CrossDeviceInfo.Current.Model}&version={Plugin.DeviceInfo.CrossDeviceInfo.Current.Version}&" +
-                    $"culture={Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo.TwoLetterISOLanguageName}&appType={"Cliente"}";
+                    $"culture={Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo.TwoLetterISOLanguageName}&appType=Cliente";
             try
             {
                 var content = new StringContent(param, Encoding.UTF8, "application/x-www-form-urlencoded");
@@ -85,13 +85,13 @@ namespace BraleDex.Models
             }
             catch (Exception ex)
             {
-                var _resourceManagerC = new ResourceManager("BraleDex.Resources.AppResources", typeof(TranslateExtension).GetTypeInfo().Assembly);
-                var _cultureInfoC = Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo;
+                var resourceManager = new ResourceManager("BraleDex.Resources.AppResources", typeof(TranslateExtension).GetTypeInfo().Assembly);
+                var cultureInfo = Plugin.Multilingual.CrossMultilingual.Current.CurrentCultureInfo;
                 res.Error = true;
                 // Network failures are recognized by text in the full exception string, so any
                 // exception mentioning those words gets the connection message.
                 res.ErrorDescription = (ex.ToString().Contains("ConnectFailure") || ex.ToString().Contains("NameResolutionFailure")) ?
-                    _resourceManagerC.GetString("ConnectFailure", _cultureInfoC) : ex.Message;
+                    resourceManager.GetString("ConnectFailure", cultureInfo) : ex.Message;
             }
 
             return res;

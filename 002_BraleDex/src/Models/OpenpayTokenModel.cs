@@ -43,7 +43,7 @@ namespace BraleDex.Models
 
             try
             {
-                var uri = Settings.OpenPayApi + Settings.OpenPayId + "/" + "tokens";
+                var uri = Settings.OpenPayApi + Settings.OpenPayId + "/tokens";
                 var content = new StringContent(json, Encoding.UTF8, "application/json");
                 var response = await client.PostAsync(uri, content);
 
@@ -58,7 +58,7 @@ namespace BraleDex.Models
                 {
                     // The status code and Openpay error body are discarded; only this fixed
                     // Spanish text remains.
-                    res.description = ("Error al enviar la información");
+                    res.description = "Error al enviar la información";
                 }
             }
             catch (Exception ex)

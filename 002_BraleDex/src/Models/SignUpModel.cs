@@ -31,7 +31,7 @@ namespace BraleDex.Models
             System.Globalization.CultureInfo ci = CrossMultilingual.Current.CurrentCultureInfo;
             try
             {
-                string uri = $"{Settings.ApiUri}{"SingnUpApi"}";
+                string uri = $"{Settings.ApiUri}SingnUpApi";
 
                 var content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
                 using var response = await client.PostAsync(uri, content);
@@ -62,7 +62,7 @@ namespace BraleDex.Models
                 res.Error = true;
                 // Connection and name resolution failures are found by searching the exception
                 // text and shown localized; anything else shows the raw message.
-                res.ErrorDescription = (ex.ToString().Contains("ConnectFailure") || ex.ToString().Contains("NameResolutionFailure")) ? resourceManager.GetString("ConnectFailure", ci) : ex.Message; ;
+                res.ErrorDescription = (ex.ToString().Contains("ConnectFailure") || ex.ToString().Contains("NameResolutionFailure")) ? resourceManager.GetString("ConnectFailure", ci) : ex.Message;
             }
 
             return res;

@@ -37,7 +37,7 @@ namespace BraleDex.Models
 				return new RootObject<int>
 				{
 					Error = true,
-					ErrorDescription = $"{"Hubo un problema al registrar la tarjeta."} {respuestaToken?.description}"
+					ErrorDescription = $"Hubo un problema al registrar la tarjeta. {respuestaToken?.description}"
 				};
 			}
 
