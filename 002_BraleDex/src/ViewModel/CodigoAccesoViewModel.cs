@@ -89,26 +89,26 @@ namespace BraleDex.ViewModel
         /// </summary>
         private async void ShowingTimer()
         {
-            int _end = 0;
-            // The outer loop runs for minute 1 and then minute 0. The _end counter reaches 2 only
+            int minutesDone = 0;
+            // The outer loop runs for minute 1 and then minute 0. The minutesDone counter reaches 2 only
             // after the second pass, so the break happens when the countdown ends.
-            for (int _minute = 1; _minute >= 0;  _minute--)  //parent loop
+            for (int minute = 1; minute >= 0;  minute--)  //parent loop
             {
-                for (int _second = 59; _second >= 0; _second--) ////this inner loop will execute entirely
+                for (int second = 59; second >= 0; second--) ////this inner loop will execute entirely
                 {
-                    if (_second < 10)
+                    if (second < 10)
                     {
                         // Pads single digits so the display keeps two characters, for example 7
                         // becomes "07".
-                        Second = Convert.ToString("0" +_second);
+                        Second = "0" + second;
                     }
                     else
                     {
-                        Second = Convert.ToString(_second);
+                        Second = Convert.ToString(second);
                     }
 
                     // Always prefixed with "0" because the minute is only ever 1 or 0.
-                    Minute = Convert.ToString( "0" + _minute);
+                    Minute = "0" + minute;
 
                     // When Activo is false the delay is skipped, and the rest of the countdown
                     // runs through without waiting.
@@ -116,8 +116,8 @@ namespace BraleDex.ViewModel
                         await Task.Delay(1000);
                 }
 
-                _end = _end + 1;
-                if (_end == 2)
+                minutesDone = minutesDone + 1;
+                if (minutesDone == 2)
                 {
                     RaisePropertyChanged("Close");
                     break;

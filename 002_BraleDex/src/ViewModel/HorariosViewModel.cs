@@ -249,15 +249,15 @@ namespace BraleDex.ViewModel
             var fecha = DateTime.Today;
             // Labels the date as today, tomorrow, or the capitalized weekday name. The weekday
             // uses the thread culture, not ci.
-            Dia1 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : HorariosViewModel.FirstCharToUpper(fecha.Date.ToString("dddd")));
+            Dia1 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : FirstCharToUpper(fecha.Date.ToString("dddd")));
             Fecha1 = fecha.ToString("dd MMM");
             // This runs SetHorarios, which needs HorariosRutaApp to be set.
             Fecha1Selected = true; 
             fecha = DateTime.Today.AddDays(1);
-            Dia2 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : HorariosViewModel.FirstCharToUpper(fecha.Date.ToString("dddd")));
+            Dia2 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : FirstCharToUpper(fecha.Date.ToString("dddd")));
             Fecha2 = fecha.ToString("dd MMM");
             fecha = DateTime.Today.AddDays(2);
-            Dia3 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : HorariosViewModel.FirstCharToUpper(fecha.Date.ToString("dddd")));
+            Dia3 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : FirstCharToUpper(fecha.Date.ToString("dddd")));
             Fecha3 = fecha.ToString("dd MMM");
 
             for(int i=0; i < 3; i++)
@@ -303,7 +303,7 @@ namespace BraleDex.ViewModel
                         {
                             case 1:
                                 var fecha = infoHorario.Fecha;
-                                Dia1 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : HorariosViewModel.FirstCharToUpper(fecha.Date.ToString("dddd")));
+                                Dia1 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : FirstCharToUpper(fecha.Date.ToString("dddd")));
                                 Fecha1 = fecha.ToString("dd MMM");
                                 // Selecting the date here calls SetHorarios before _date1 is
                                 // assigned on the next lines. The explicit SetHorarios call after
@@ -315,14 +315,14 @@ namespace BraleDex.ViewModel
                                 break;
                             case 2:
                                 fecha = infoHorario.Fecha;
-                                Dia2 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : HorariosViewModel.FirstCharToUpper(fecha.Date.ToString("dddd")));
+                                Dia2 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : FirstCharToUpper(fecha.Date.ToString("dddd")));
                                 Fecha2 = fecha.ToString("dd MMM");
                                 HasFecha2 = true;
                                 _date2 = fecha;
                                 break;
                             case 3:
                                 fecha = infoHorario.Fecha;
-                                Dia3 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : HorariosViewModel.FirstCharToUpper(fecha.Date.ToString("dddd")));
+                                Dia3 = fecha.Date == DateTime.Today ? resmgr.GetString("Hoy", ci) : (fecha == DateTime.Today.AddDays(1) ? resmgr.GetString("Mañana", ci) : FirstCharToUpper(fecha.Date.ToString("dddd")));
                                 Fecha3 = fecha.ToString("dd MMM");
                                 HasFecha3 = true;
                                 _date3 = fecha;

@@ -156,8 +156,6 @@ namespace BraleDex.ViewModel
                 return;
             }
             IsLoading = true;
-            // May be null when the id is not in the list; the value is not used afterwards.
-            MetodoPago metodo = MetodosPago.FirstOrDefault(x => x.IdMetodoPago == idMetodoPago);
             var model = new MetodosPagoModel();
             RootObject<bool> response = await model.DeleteAsync(idMetodoPago);
             Device.BeginInvokeOnMainThread(async () =>

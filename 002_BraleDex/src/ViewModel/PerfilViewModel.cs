@@ -101,23 +101,23 @@ namespace BraleDex.ViewModel
             {
                 return;
             }
-            byte[] imag;
+            byte[] imageBytes;
             using (var memoryStream = new MemoryStream())
             {
                 int count = 0;
                 using (var foto = file.GetStream())
                     foto.CopyTo(memoryStream);
-                imag = memoryStream.ToArray();
+                imageBytes = memoryStream.ToArray();
                 // Retries the copy up to 10 times, waiting 1 second after each retry, while the
                 // bytes are still empty, since the file may not yet be written; at most about 10
                 // seconds.
                 while (count < 10)
                 {
-                    if (imag.Count() == 0)
+                    if (imageBytes.Count() == 0)
                     {
                         using (var foto = file.GetStream())
                             foto.CopyTo(memoryStream);
-                        imag = memoryStream.ToArray();
+                        imageBytes = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
                     count++;
@@ -126,8 +126,8 @@ namespace BraleDex.ViewModel
             file.Dispose();
             // The bytes go into the profile for upload on save; the preview gets a new stream
             // over the same array each time it reads.
-            User.Foto = imag;
-            Image = ImageSource.FromStream(() => new MemoryStream(imag));
+            User.Foto = imageBytes;
+            Image = ImageSource.FromStream(() => new MemoryStream(imageBytes));
         }
 
         public async Task PickPicture()
@@ -151,29 +151,29 @@ namespace BraleDex.ViewModel
             {
                 return;
             }
-            byte[] imag;
+            byte[] imageBytes;
             // Same up-to-10 retry loop as TakePicture for a picked file that reads back empty.
             using (var memoryStream = new MemoryStream())
             {
                 int count = 0;
                 using (var foto = file.GetStream())
                     foto.CopyTo(memoryStream);
-                imag = memoryStream.ToArray();
+                imageBytes = memoryStream.ToArray();
                 while (count < 10)
                 {
-                    if (imag.Count() == 0)
+                    if (imageBytes.Count() == 0)
                     {
                         using (var foto = file.GetStream())
                             foto.CopyTo(memoryStream);
-                        imag = memoryStream.ToArray();
+                        imageBytes = memoryStream.ToArray();
                         await Task.Delay(1000);
                     }
                     count++;
                 }
             }
             file.Dispose();
-            User.Foto = imag;
-            Image = ImageSource.FromStream(() => new MemoryStream(imag));
+            User.Foto = imageBytes;
+            Image = ImageSource.FromStream(() => new MemoryStream(imageBytes));
         }
 
         /// <summary>

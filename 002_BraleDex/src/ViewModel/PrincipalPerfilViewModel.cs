@@ -71,9 +71,8 @@ namespace BraleDex.ViewModel
             Pantallas = new ObservableCollection<SampleCategory>();
             UserText = Settings.User;
 
-            var currentVersion = CrossVersionTracking.Current;
             // Shown with a leading "v", e.g. version 1.2.0 appears as "v1.2.0".
-            CurrentVersion = "v" + currentVersion.CurrentVersion;
+            CurrentVersion = "v" + CrossVersionTracking.Current.CurrentVersion;
             Buscar();
         }
         #endregion
@@ -98,8 +97,8 @@ namespace BraleDex.ViewModel
             Pantallas.Add(new SampleCategory { Page = typeof(ServiciosCorporativosPage), Icon = Icon.FABuildingO, Name = resmgr.GetString("ServiciosCorporativos",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(CodigoAcceso), Icon = Icon.FAQrcode, Name = resmgr.GetString("CodigoAcceso",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(MetodosPagoPage), Icon = Icon.FAMoney, Name = resmgr.GetString("MetodosdePago", ci) });
-            Pantallas.Add(new SampleCategory { Page = typeof(TerminosCondicionesPage), Icon = Icon.FALaw, Name = resmgr.GetString("TerminosCond",ci) });
-            Pantallas.Add(new SampleCategory { Page = typeof(AvisoPrivacidadPage), Icon = Icon.FALaw, Name = resmgr.GetString("AvisoDePrivacidad",ci) });
+            Pantallas.Add(new SampleCategory { Page = typeof(TerminosCondicionesPage), Icon = Icon.FAGavel, Name = resmgr.GetString("TerminosCond",ci) });
+            Pantallas.Add(new SampleCategory { Page = typeof(AvisoPrivacidadPage), Icon = Icon.FAGavel, Name = resmgr.GetString("AvisoDePrivacidad",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(AboutPage), Icon = Icon.FAInfoCircle, Name = resmgr.GetString("AcercaDe",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(ChangePasswordPage), Icon = Icon.FALock, Name = resmgr.GetString("CambiarPasword",ci) });
             Pantallas.Add(new SampleCategory { Page = typeof(CerrarSesionPage), Icon = Icon.FALock, Name = resmgr.GetString("CerrarSesion",ci) });

@@ -177,12 +177,12 @@ namespace BraleDex.ViewModel
             IsLoading = false;
         }
 
-        public async Task EnterCode(string str)
+        public async Task EnterCode(string codigo)
         {
-            str = str.Replace("\t", "");
-            str = str.Replace("\n", "");
-            str = str.Replace("\r", "");
-            str = str.Replace(System.Environment.NewLine, "");
+            codigo = codigo.Replace("\t", "");
+            codigo = codigo.Replace("\n", "");
+            codigo = codigo.Replace("\r", "");
+            codigo = codigo.Replace(System.Environment.NewLine, "");
             if (SelectedSede == null)
             {
                 await Application.Current.MainPage.DisplayAlert("Error", 
@@ -192,7 +192,7 @@ namespace BraleDex.ViewModel
             }
             IsLoading = true;
             var model = new QrLectorModel();
-            var result = await model.PostAsync(str, SelectedSede.Id, SelectedSesion?.Id ?? 0);
+            var result = await model.PostAsync(codigo, SelectedSede.Id, SelectedSesion?.Id ?? 0);
 
             if (result.Error)
             {

@@ -124,36 +124,34 @@ namespace BraleDex.ViewModel
 
 			if (file == null) { return; }
 
-			byte[] ImageBites;
+			byte[] imageBytes;
 			using (var memoryStream = new MemoryStream())
 			{
 				int count = 0;
 				using (var foto = file.GetStream())
 					foto.CopyTo(memoryStream);
-				ImageBites = memoryStream.ToArray();
+				imageBytes = memoryStream.ToArray();
 
 				// Re-reads the stream while the copy came back empty, pausing one second per
 				// retry, so an empty photo can block for up to about ten seconds; a non-empty
 				// first read only runs the counter out.
 				while (count < 10)
 				{
-					if (ImageBites.Count() == 0)
+					if (imageBytes.Count() == 0)
 					{
 						using (var foto = file.GetStream())
 							foto.CopyTo(memoryStream);
-						ImageBites = memoryStream.ToArray();
+						imageBytes = memoryStream.ToArray();
 						await Task.Delay(1000);
 					}
 					count++;
 				}
 			}
 			file.Dispose();
-			User.Foto = ImageBites;
+			User.Foto = imageBytes;
 
 			// Each read of the source gets a new stream over the same bytes.
-			ImageSource image = ImageSource.FromStream(() => new MemoryStream(ImageBites));
-
-            Image = image;
+			Image = ImageSource.FromStream(() => new MemoryStream(imageBytes));
 
             // CheckPicture only turns true after a photo is stored; it is never reset to false
             // here.
@@ -184,33 +182,32 @@ namespace BraleDex.ViewModel
 
 			if (file == null) { return; }
 
-			byte[] ImageBites;
+			byte[] imageBytes;
 			using (var memoryStream = new MemoryStream())
 			{
 				int count = 0;
 				using (var foto = file.GetStream())
 					foto.CopyTo(memoryStream);
-				ImageBites = memoryStream.ToArray();
+				imageBytes = memoryStream.ToArray();
 
 				// Same retry as in TakePicture: up to ten passes, one second each while the bytes
 				// stay empty.
 				while (count < 10)
 				{
-					if (ImageBites.Count() == 0)
+					if (imageBytes.Count() == 0)
 					{
 						using (var foto = file.GetStream())
 							foto.CopyTo(memoryStream);
-						ImageBites = memoryStream.ToArray();
+						imageBytes = memoryStream.ToArray();
 						await Task.Delay(1000);
 					}
 					count++;
 				}
 			}
 			file.Dispose();
-			User.Foto = ImageBites;
+			User.Foto = imageBytes;
 
-			ImageSource image = ImageSource.FromStream(() => new MemoryStream(ImageBites));
-			Image = image;
+			Image = ImageSource.FromStream(() => new MemoryStream(imageBytes));
 			CheckPicture = true;
 		}
 
@@ -349,8 +346,8 @@ namespace BraleDex.ViewModel
                 {
                     // The chosen entry is compared against these exact strings, so any change to a
                     // label must be made in both the array and the comparison below.
-                    string[] opciones = new string[2] { "Camara", "Galeria" };
-                    string[] options = new string[2] { "Camera", "Gallery" };
+                    string[] opciones = new[] { "Camara", "Galeria" };
+                    string[] options = new[] { "Camera", "Gallery" };
 
                     string answer = "";
                     if (CrossMultilingual.Current.CurrentCultureInfo.TwoLetterISOLanguageName != "es")

@@ -16,7 +16,7 @@ namespace BraleDex.Views.Shared
         public const string FAClockO = "\uf017";
         public const string FAEllipsisV = "\uf142";
         public const string FAInfoCircle = "\uf05a";
-        public const string FALaw = "\uf0e3";
+        public const string FAGavel = "\uf0e3";
         public const string FALevelDown = "\uf149";
         public const string FALevelUp = "\uf148";
         public const string FALock = "\uf023";
