@@ -87,15 +87,15 @@ namespace BraleDex.Views
                 };
             }
             
-            TapGestureRecognizer tapGestureRecognizerHour = new TapGestureRecognizer() { NumberOfTapsRequired = 1 };
-            tapGestureRecognizerHour.Tapped += async delegate
+            TapGestureRecognizer tapGestureRecognizerNecesidades = new TapGestureRecognizer() { NumberOfTapsRequired = 1 };
+            tapGestureRecognizerNecesidades.Tapped += async delegate
             {
                 await Navigation.PushModalAsync(new AsientosNecesidadCompletePage());
             };
-            tapNecesidades.GestureRecognizers.Add(tapGestureRecognizerHour);
+            tapNecesidades.GestureRecognizers.Add(tapGestureRecognizerNecesidades);
             // Joins the descriptions with ", "; an empty list gives an empty label.
-            var provider = from b in Profile.Caracteristicas select b.Descripcion;
-            TextoNecesidades.Text = string.Join(", ", provider.ToArray());
+            var descripciones = from caracteristica in Profile.Caracteristicas select caracteristica.Descripcion;
+            TextoNecesidades.Text = string.Join(", ", descripciones.ToArray());
         }
 
 		private void CambiarMetodoTapGestureRecognizer_OnTapped (object sender, EventArgs e)
@@ -208,12 +208,12 @@ namespace BraleDex.Views
         void OnPaymentCardClicked()
         {
             // Subscribers read the int payload: 0 for card, 1 for PayPal.
-            MessagingCenter.Send<object, int>(this, "gotoCard", 0);
+            MessagingCenter.Send<object, int>(this, "gotoCard", (int)PaymentType.Card);
         }
 
         void OnPaymentPaypalClicked()
         {
-            MessagingCenter.Send<object, int>(this, "gotoCard", 1);
+            MessagingCenter.Send<object, int>(this, "gotoCard", (int)PaymentType.Paypal);
         }
 
         /// <summary>
@@ -224,7 +224,7 @@ namespace BraleDex.Views
             CleanSelectedPayment();
             pancakeView.BorderColor = Color.FromHex("#813351");
 
-            if (type == 0)
+            if (type == (int)PaymentType.Card)
             {
                 BottomButtonBackground.SourceSelec = "btn_siguiente.png";
 

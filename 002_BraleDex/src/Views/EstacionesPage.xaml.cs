@@ -31,7 +31,7 @@ namespace BraleDex.Views
             _vm = new EstacionesViewModel(idRuta);
             BindingContext = _vm;
             
-            TapGestureRecognizer tapGestureRecognizerDireccion = new TapGestureRecognizer(_ => DireccionEstacionMapsTapped(_));
+            TapGestureRecognizer tapGestureRecognizerDireccion = new TapGestureRecognizer(view => DireccionEstacionMapsTapped(view));
             EstacionDes.GestureRecognizers.Add(tapGestureRecognizerDireccion);
 
             map.InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(19.4326018, -99.1353936), 12);
@@ -46,24 +46,24 @@ namespace BraleDex.Views
         {
             if (e.Item is Estacion estacion)
             {
-                var _estacionInicio = _vm.Estaciones.FirstOrDefault(x => x.SeleccionadoInicio);
-                var _estacionFin = _vm.Estaciones.FirstOrDefault(x => x.SeleccionadoFin);
+                var estacionInicio = _vm.Estaciones.FirstOrDefault(x => x.SeleccionadoInicio);
+                var estacionFin = _vm.Estaciones.FirstOrDefault(x => x.SeleccionadoFin);
 
                 // Reference comparison against the marked items; clearing both flags covers either
                 // role.
-                if (estacion == _estacionInicio || estacion == _estacionFin)
+                if (estacion == estacionInicio || estacion == estacionFin)
                 {
                     _vm.Estaciones.FirstOrDefault(x => x.Id == estacion.Id).SeleccionadoInicio = false;
                     _vm.Estaciones.FirstOrDefault(x => x.Id == estacion.Id).SeleccionadoFin    = false;
                 }
-                else if (_estacionInicio != null)
+                else if (estacionInicio != null)
                 {
                     // Orden drives the direction, so the departure always precedes the arrival in
                     // the route's order. Equal Orden on different stations falls to the arrival
                     // branch.
-                    if (_estacionInicio.Orden > estacion.Orden)
+                    if (estacionInicio.Orden > estacion.Orden)
                     {
-                        _vm.Estaciones.FirstOrDefault(x => x.Id == _estacionInicio.Id).SeleccionadoInicio = false;
+                        _vm.Estaciones.FirstOrDefault(x => x.Id == estacionInicio.Id).SeleccionadoInicio = false;
                         _vm.Estaciones.FirstOrDefault(x => x.Id == estacion.Id).SeleccionadoInicio = true;
                     }
                     else
@@ -74,7 +74,7 @@ namespace BraleDex.Views
                         _vm.Estaciones.FirstOrDefault(x => x.Id == estacion.Id).SeleccionadoFin = true;
                     }
                 }
-                else if (_estacionFin != null)
+                else if (estacionFin != null)
                 {
                     _vm.Estaciones.ForEach(x => x.SeleccionadoFin = false);
                     _vm.Estaciones.FirstOrDefault(x => x.Id == estacion.Id).SeleccionadoInicio = true;
@@ -90,11 +90,11 @@ namespace BraleDex.Views
         {
             if (sender is GradientButton button)
             {
-                var _id = button.ClassId;
+                var id = button.ClassId;
 
                 // ClassId holds the Id bound in the item template; long.Parse throws if it is
                 // empty or not numeric.
-                var estacion = _vm.Estaciones.FirstOrDefault(x => x.Id == long.Parse(_id));
+                var estacion = _vm.Estaciones.FirstOrDefault(x => x.Id == long.Parse(id));
 
                 EstacionNom.Text = estacion.Nombre;
                 EstacionDes.Text = estacion.Direccion;
@@ -134,7 +134,7 @@ namespace BraleDex.Views
             {
                 Type     = PinType.Place,
                 Label    = string.IsNullOrEmpty(direccion) ? "-" : direccion,
-                Position = new Position(Convert.ToDouble(latitud), Convert.ToDouble(longitud)),
+                Position = new Position(latitud, longitud),
                 IsDraggable = false
             };
             
@@ -160,12 +160,12 @@ namespace BraleDex.Views
             Device.OnPlatform(() =>
                               {
                                   uri =
-                                      $"http://maps.apple.com/maps";
+                                      "http://maps.apple.com/maps";
                               },
                               () =>
                               {
                                   uri =
-                                      $"http://maps.google.com/maps";
+                                      "http://maps.google.com/maps";
                               });
 
             // The query is latitude,longitude from the last station opened, with a decimal point
@@ -221,19 +221,19 @@ namespace BraleDex.Views
         /// Tapping the address in the overlay opens the same external maps query as tapping the
         /// map.
         /// </summary>
-        private async void DireccionEstacionMapsTapped(View obj)
+        private async void DireccionEstacionMapsTapped(View view)
         {
             var uri = string.Empty;
 
             Device.OnPlatform(() =>
                               {
                                   uri =
-                                      $"http://maps.apple.com/maps";
+                                      "http://maps.apple.com/maps";
                               },
                               () =>
                               {
                                   uri =
-                                      $"http://maps.google.com/maps";
+                                      "http://maps.google.com/maps";
                               });
 
             Device.OpenUri(new Uri(FormattableString.Invariant($"{uri}?q={_latitud},{_longitud}")));

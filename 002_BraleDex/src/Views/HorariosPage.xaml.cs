@@ -49,7 +49,7 @@ namespace BraleDex.Views
         private async void GradientButtonSec_OnClicked(object sender, EventArgs e)
         {
             ResourceManager resmgr = new ResourceManager("BraleDex.Resources.AppResources",
-                IntrospectionExtensions.GetTypeInfo(typeof(TranslateExtension)).Assembly);
+                typeof(TranslateExtension).GetTypeInfo().Assembly);
 
             System.Globalization.CultureInfo ci = CrossMultilingual.Current.CurrentCultureInfo;
 

@@ -62,8 +62,7 @@ namespace BraleDex.Views
 			var resourceManager = new ResourceManager("BraleDex.Resources.AppResources", typeof(TranslateExtension).GetTypeInfo().Assembly);
 			var culture = CrossMultilingual.Current.CurrentCultureInfo;
 
-			var opcion = "";
-			opcion = await DisplayActionSheet(resourceManager.GetString("AgregarMetPago", culture), null, resourceManager.GetString("Cancelar", culture), resourceManager.GetString("TarjetaCredito", culture), "PayPal");
+			var opcion = await DisplayActionSheet(resourceManager.GetString("AgregarMetPago", culture), null, resourceManager.GetString("Cancelar", culture), resourceManager.GetString("TarjetaCredito", culture), "PayPal");
 			
 			// The PayPal option is a literal title, not a resource string, so it matches in every
 			// culture; the card option must be compared with the same localized string shown in

@@ -99,7 +99,7 @@ namespace BraleDex.Views
                     Geocoder geoCoder = new Geocoder();
                     var address = await geoCoder.GetAddressesForPositionAsync(new Position(latitud, longitud));
                     // Use the first address returned. A null result leaves the address empty.
-                    direccion = address != null ? (address.ToList()).FirstOrDefault() : string.Empty;
+                    direccion = address != null ? address.FirstOrDefault() : string.Empty;
                 }
                 catch (Exception ex)
                 {

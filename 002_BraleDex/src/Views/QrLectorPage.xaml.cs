@@ -63,9 +63,9 @@ namespace BraleDex.Views
             if (e.PropertyName == "Sesiones")
             {
                 SesionesPicker.Items.Clear();
-                foreach (LectorCatalogo sesiones in _vm.Sesiones)
+                foreach (LectorCatalogo sesion in _vm.Sesiones)
                 {
-                    SesionesPicker.Items.Add(sesiones.Nombre);
+                    SesionesPicker.Items.Add(sesion.Nombre);
                 }
             }
 

@@ -34,7 +34,7 @@ namespace BraleDex.Views
             _vm.PropertyChanged += _vm_PropertyChanged;
             // Fallback camera shown until a route is selected and the view is fitted to its stops.
             // _minZoomLevel is not applied here.
-            map.InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Xamarin.Forms.GoogleMaps.Position(_defaultLatitud, _defaultLongitud), _defaultZoomLevel);
+            map.InitialCameraUpdate = CameraUpdateFactory.NewPositionZoom(new Position(_defaultLatitud, _defaultLongitud), _defaultZoomLevel);
             map.UiSettings.ZoomControlsEnabled = false;
             BindingContext = _vm;
             MapStyle();
@@ -130,7 +130,7 @@ namespace BraleDex.Views
                         Type = PinType.Place,
                         Label = parada.Nombre,
                         Address = parada.Direccion,
-                        Position = new Xamarin.Forms.GoogleMaps.Position(parada.Latitud, parada.Longitud),
+                        Position = new Position(parada.Latitud, parada.Longitud),
                         IsDraggable = false,
                         Icon = BitmapDescriptorFactory.FromView(new Common.BindingPinEstacionView(),null)
                     };
@@ -156,27 +156,27 @@ namespace BraleDex.Views
                 {
                     // ruta.Path is an encoded polyline string. It is decoded into the coordinates
                     // the line is drawn through.
-                    IEnumerable<BraleDex.Entities.Coordinate> path = Helpers.GooglePoints.Decode(ruta.Path);
+                    IEnumerable<Coordinate> path = Helpers.GooglePoints.Decode(ruta.Path);
                     var polyline = new Xamarin.Forms.GoogleMaps.Polyline();
                     // 0.4 alpha keeps the route line translucent so the pins and streets beneath
                     // it stay visible.
-                    polyline.StrokeColor = global::Xamarin.Forms.Color.FromHex(_lineColor).MultiplyAlpha(0.4);
+                    polyline.StrokeColor = Color.FromHex(_lineColor).MultiplyAlpha(0.4);
                     polyline.StrokeWidth = 6.0f;
                     polyline.IsClickable = false;
                     polyline.Tag = "POLYLINE";
                     foreach (var point in path)
                     {
-                        polyline.Positions.Add(new Xamarin.Forms.GoogleMaps.Position(point.Latitude, point.Longitude));
+                        polyline.Positions.Add(new Position(point.Latitude, point.Longitude));
                     }
                     map.Polylines.Add(polyline);
                 }
                 // Southwest corner is (min latitude, min longitude), northeast is (max latitude,
                 // max longitude). For example, stops at (19.40, -99.15) and (19.45, -99.10) give
                 // bounds (19.40, -99.15) to (19.45, -99.10).
-                var boundsFormDepsDest = new Bounds(new Xamarin.Forms.GoogleMaps.Position(west, south), new Xamarin.Forms.GoogleMaps.Position(east, north));
+                var bounds = new Bounds(new Position(west, south), new Position(east, north));
                 // 50 is the padding around the bounds, so edge pins are not drawn flush against
                 // the map border.
-                await map.MoveCamera(CameraUpdateFactory.NewBounds(boundsFormDepsDest, 50));
+                await map.MoveCamera(CameraUpdateFactory.NewBounds(bounds, 50));
                 _vm.IsLoading = false;
             }
         }

@@ -23,7 +23,7 @@ namespace BraleDex.Views
             viewModel.PropertyChanged += ViewModelOnPropertyChanged;
             BindingContext = viewModel;
 
-            if (Xamarin.Forms.Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 Padding = new Thickness(0, 30, 0, 0);
             }

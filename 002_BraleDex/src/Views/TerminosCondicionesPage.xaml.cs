@@ -29,7 +29,7 @@ namespace BraleDex.Views
                 // The document is shown through the Google Docs viewer, which renders a PDF inside
                 // a WebView; the file name ends with Settings.Culture, so each language needs its
                 // own PDF on the server.
-                var url = WebViewView.Source = new UrlWebViewSource
+                WebViewView.Source = new UrlWebViewSource
                 {
                     Url = "https://docs.google.com/gview?embedded=true&url=https://documents.example/documentos/terminos_condiciones_"
                           + Settings.Culture + ".pdf"

@@ -27,8 +27,8 @@ namespace BraleDex.Views
         {
             InitializeComponent();
 
-            _vm = new VehiculoServicioViewModel(base.Navigation, transporte);
-            base.BindingContext = _vm;
+            _vm = new VehiculoServicioViewModel(Navigation, transporte);
+            BindingContext = _vm;
 
             TapGestureRecognizer StackTelefonoConductorTapGesture = new TapGestureRecognizer(TelefonoConductorTapped);
             StackTelefonoConductor.GestureRecognizers.Add(StackTelefonoConductorTapGesture);
@@ -71,12 +71,12 @@ namespace BraleDex.Views
             }
         }
 
-        async void TelefonoConductorTapped(View obj)
+        async void TelefonoConductorTapped(View view)
         {
             Device.OpenUri(new Uri(string.Format("tel:{0}", _vm.Transporte.TelefonoConductor)));
         }
 
-        async void DireccionEstacionMapsTapped(View obj)
+        async void DireccionEstacionMapsTapped(View view)
         {
             var uri = string.Empty;
             // Platforms other than iOS and Android leave uri empty, giving a relative "?q=..."

@@ -89,7 +89,6 @@ namespace BraleDex.Views
         {
             map.Polylines.Clear();
             map.Pins.Clear();
-            UbicacionTransporte transp = new UbicacionTransporte();
             if (_vm.Transportes != null)
             {
                 // Seeding from the first transport keeps the range within real positions. A null
@@ -112,18 +111,16 @@ namespace BraleDex.Views
 
                     map.Pins.Add(pin);
 
-                    transp = transporte;
-
                     // north and south track the largest and smallest longitude; east and west
                     // track the largest and smallest latitude.
-                    if ((transp.Longitud ?? 0) > north)
-                        north = transp.Longitud ?? 0;
-                    if ((transp.Longitud ?? 0) < south)
-                        south = transp.Longitud ?? 0;
-                    if ((transp.Latitud ?? 0) > east)
-                        east = transp.Latitud ?? 0;
-                    if ((transp.Latitud ?? 0) < west)
-                        west = transp.Latitud ?? 0;
+                    if ((transporte.Longitud ?? 0) > north)
+                        north = transporte.Longitud ?? 0;
+                    if ((transporte.Longitud ?? 0) < south)
+                        south = transporte.Longitud ?? 0;
+                    if ((transporte.Latitud ?? 0) > east)
+                        east = transporte.Latitud ?? 0;
+                    if ((transporte.Latitud ?? 0) < west)
+                        west = transporte.Latitud ?? 0;
                 }
 
                 // Position takes latitude first, so the corners are (min latitude, min longitude)

@@ -61,13 +61,13 @@ namespace BraleDex.Views.Common
 
         public static readonly BindableProperty CommandProperty =
             BindableProperty.Create<CalendarSwitchButton, ICommand>(
-                p => p.Command, null, BindingMode.OneWay, null, null, null, null, null);
+                p => p.Command, null, BindingMode.OneWay);
 
         public static readonly BindableProperty CommandParameterProperty =
             BindableProperty.Create<CalendarSwitchButton, object>(
-                p => p.CommandParameter, null, BindingMode.OneWay, null, null, null, null, null);
+                p => p.CommandParameter, null, BindingMode.OneWay);
 
-        public static BindableProperty DiaTextProperty = BindableProperty.Create("DiaText", typeof(string), typeof(CalendarSwitchButton), string.Empty, BindingMode.TwoWay, null, null);
+        public static BindableProperty DiaTextProperty = BindableProperty.Create("DiaText", typeof(string), typeof(CalendarSwitchButton), string.Empty, BindingMode.TwoWay);
 
         public string DiaText
         {
@@ -82,7 +82,7 @@ namespace BraleDex.Views.Common
             }
         }
 
-        public static BindableProperty FechaTextProperty = BindableProperty.Create("FechaText", typeof(string), typeof(CalendarSwitchButton), string.Empty, BindingMode.TwoWay, null, null);
+        public static BindableProperty FechaTextProperty = BindableProperty.Create("FechaText", typeof(string), typeof(CalendarSwitchButton), string.Empty, BindingMode.TwoWay);
 
         public string FechaText
         {
@@ -100,7 +100,7 @@ namespace BraleDex.Views.Common
         /// <summary>
         /// TwoWay by default, so a tap writes the new state back to the bound source.
         /// </summary>
-        public static BindableProperty CheckedProperty = BindableProperty.Create("Checked", typeof(bool), typeof(CalendarSwitchButton), default(bool), BindingMode.TwoWay, null, null);
+        public static BindableProperty CheckedProperty = BindableProperty.Create("Checked", typeof(bool), typeof(CalendarSwitchButton), default(bool), BindingMode.TwoWay);
 
         public bool Checked
         {

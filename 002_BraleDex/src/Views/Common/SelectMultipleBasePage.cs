@@ -24,8 +24,7 @@ namespace BraleDex.Views.Common
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             Multiple = multiple;
 
-            Type typ = typeof(T);
-            if (typ == typeof(Caracteristica))
+            if (typeof(T) == typeof(Caracteristica))
             {
                 // The initial state is copied from Caracteristica.IsSelected into the wrapper;
                 // toggling later changes only the wrapper, so callers read the result through
@@ -47,7 +46,7 @@ namespace BraleDex.Views.Common
 
             foreach (var x in WrappedItems)
             {
-                x.PropertyChanged += X_PropertyChanged;
+                x.PropertyChanged += WrappedItem_PropertyChanged;
             }
 
             var listview = new Xamarin.Forms.ListView
@@ -77,7 +76,7 @@ namespace BraleDex.Views.Common
                     new RowDefinition { Height = GridLength.Star},
                 },
             };
-            var mainLabelNavigtion = new MainLabelNavigation
+            var mainLabelNavigation = new MainLabelNavigation
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 IsMap = false,
@@ -95,7 +94,7 @@ namespace BraleDex.Views.Common
                 Aspect = Aspect.AspectFill
             };
             grid.Children.Add(imagenNavbar);
-            grid.Children.Add(mainLabelNavigtion);
+            grid.Children.Add(mainLabelNavigation);
             grid.Children.Add(listview, 0, 1);
             Content = grid;
         }
@@ -105,10 +104,9 @@ namespace BraleDex.Views.Common
         /// other row with a different IdCaracteristica is switched off. Turning a row off also runs
         /// this, which harmlessly clears the others too.
         /// </summary>
-        void X_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        void WrappedItem_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            Type typ = typeof(T);
-            if (typ == typeof(Caracteristica))
+            if (typeof(T) == typeof(Caracteristica))
             {
                 Caracteristica caracteristicaCambiada = (Caracteristica)(object)((WrappedSelection<T>)sender).Item;
                 if (!Multiple)
@@ -120,9 +118,9 @@ namespace BraleDex.Views.Common
                         {
                             // Unhooking while clearing keeps each cleared row from re-running this
                             // handler for every other row.
-                            x.PropertyChanged -= X_PropertyChanged;
+                            x.PropertyChanged -= WrappedItem_PropertyChanged;
                             x.IsSelected = false;
-                            x.PropertyChanged += X_PropertyChanged;
+                            x.PropertyChanged += WrappedItem_PropertyChanged;
                         }
                     }
                 }

@@ -139,7 +139,7 @@ namespace BraleDex.Views.Common
         void UpdateView(bool initialize = false)
         {
             var selectedItems = Caracteristica.Caracteristicas
-                .Where(x => x.IsSelected == true).ToList();
+                .Where(x => x.IsSelected).ToList();
             if (Mode == SelectionCardMode.Multiple || Mode == SelectionCardMode.Single)
             {
                 // The name is padded with trailing spaces, which changes how the label measures

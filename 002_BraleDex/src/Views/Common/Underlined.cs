@@ -10,13 +10,13 @@ namespace BraleDex.Views.Common
     /// </summary>
     public class Underlined : Label
     {
-        public static readonly BindableProperty IsUnderlineProperty =
+        public static readonly BindableProperty IsUnderlinedProperty =
             BindableProperty.Create("IsUnderlined", typeof(bool), typeof(Underlined), false, BindingMode.TwoWay);
 
         public bool IsUnderlined
         {
-            get { return (bool)GetValue(IsUnderlineProperty); }
-            set { SetValue(IsUnderlineProperty, value); }
+            get { return (bool)GetValue(IsUnderlinedProperty); }
+            set { SetValue(IsUnderlinedProperty, value); }
         }
     }
 }

@@ -108,7 +108,7 @@ namespace BraleDex.Views.Common
                             HorizontalOptions = LayoutOptions.Start
                         };
 
-                        Label hora = new Label()
+                        Label direccion = new Label()
                         {
                             Text = items[cont].Direccion,
                             HorizontalOptions = LayoutOptions.Start,
@@ -119,7 +119,7 @@ namespace BraleDex.Views.Common
                         iconLayout.Children.Add(icono);
 
                         textoLayout.Children.Add(titulo);
-                        textoLayout.Children.Add(hora);
+                        textoLayout.Children.Add(direccion);
 
                         Children.Add(iconLayout, 0, i);
                         Children.Add(textoLayout, 1, i);
@@ -148,8 +148,7 @@ namespace BraleDex.Views.Common
             if (propertyName == ProgresoProperty.PropertyName)
             {
 
-                var temp = Progreso * 2;
-                int pos = ((int)temp); // !! indicador del posicion en camino
+                int pos = (int)(Progreso * 2); // !! indicador del posicion en camino
 
 
                 Image camion = new Image
@@ -170,6 +169,6 @@ namespace BraleDex.Views.Common
         }
         public static readonly BindableProperty StepsProperty = BindableProperty.Create(nameof(Steps), typeof(string), typeof(ViajeStepProgress), "");
 
-        public static readonly BindableProperty ProgresoProperty = BindableProperty.Create(nameof(Progreso), typeof(double), typeof(ViajeStepProgress), Convert.ToDouble(0));
+        public static readonly BindableProperty ProgresoProperty = BindableProperty.Create(nameof(Progreso), typeof(double), typeof(ViajeStepProgress), 0d);
     }
 }

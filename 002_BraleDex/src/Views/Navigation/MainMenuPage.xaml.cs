@@ -70,11 +70,11 @@ namespace BraleDex.Views.Navigation
                 }
                 else if (sample.Page == typeof(EstacionesPage))
                 {
-                    await Navigation.PushModalAsync(new EstacionesPage(9L));
+                    await Navigation.PushModalAsync(new EstacionesPage(9));
                 }
                 else if (sample.Page == typeof(HorariosPage))
                 {
-                    await Navigation.PushModalAsync(new HorariosPage(9L, 5L, 4L));
+                    await Navigation.PushModalAsync(new HorariosPage(9, 5, 4));
                 }
                   
                 else

@@ -73,9 +73,9 @@ namespace BraleDex.Views.Navigation
 	        if (result.Error)
 	        {
 	            await model.LogOutAsync();
-	            Settings.User = $"";
-	            Settings.Password = $"";
-	            Settings.Token = $"";
+	            Settings.User = "";
+	            Settings.Password = "";
+	            Settings.Token = "";
 	            Settings.Confirmado = false;
 	            Settings.Registrado = true;
 	            OnCerrarSesion();

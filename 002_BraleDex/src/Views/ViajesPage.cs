@@ -41,8 +41,8 @@ namespace BraleDex.Views
 		    ListaViajes.IsVisible = true;
 		    ListFinalizados.IsVisible = false;
 
-            var tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer.Tapped += delegate {
+            var viajesTap = new TapGestureRecognizer();
+            viajesTap.Tapped += delegate {
                 // Visibility and colour changes run on the main thread, since they touch views.
                 Device.BeginInvokeOnMainThread(async () => {
 
@@ -53,10 +53,10 @@ namespace BraleDex.Views
                 });
             };
 
-		    ViajesLayout.GestureRecognizers.Add(tapGestureRecognizer);
+		    ViajesLayout.GestureRecognizers.Add(viajesTap);
 
-		    var tapGestureRecognizer2 = new TapGestureRecognizer();
-            tapGestureRecognizer2.Tapped += delegate {
+		    var finalizadosTap = new TapGestureRecognizer();
+            finalizadosTap.Tapped += delegate {
                 Device.BeginInvokeOnMainThread(async () => {
 
                     ListaViajes.IsVisible = false;
@@ -66,7 +66,7 @@ namespace BraleDex.Views
                 });
             };
 
-		    FinalizadosLayout.GestureRecognizers.Add(tapGestureRecognizer2);
+		    FinalizadosLayout.GestureRecognizers.Add(finalizadosTap);
         }
 
 
@@ -104,34 +104,34 @@ namespace BraleDex.Views
         /// </summary>
         private void ListViewEspera_OnItemTapped(object sender, ItemTappedEventArgs e)
         {
-            var nuevoView = (Viaje)e.Item;
+            var viaje = (Viaje)e.Item;
                
-           Navigation.PushModalAsync(new HistoricoViajePage(nuevoView.IdRutaCliente));
+           Navigation.PushModalAsync(new HistoricoViajePage(viaje.IdRutaCliente));
             
         }
 
 
         private void ListView_OnItemTapped(object sender, ItemTappedEventArgs e)
         {
-            Viaje Validar = ((Viaje) e.Item);
+            Viaje viaje = (Viaje)e.Item;
 
             // Subscribed per tap and removed on the first message, so one tap reloads at most
             // once; tapping again before the page closes adds no second handler while this one is
             // live.
-            MessagingCenter.Subscribe<HistoricoViajePage, bool>(this, "PageClosed",(page, b) => {
+            MessagingCenter.Subscribe<HistoricoViajePage, bool>(this, "PageClosed",(page, cancelado) => {
                 // Unsubscribing inside the handler keeps later "PageClosed" messages from other
                 // history pages from reloading this list.
                 MessagingCenter.Unsubscribe<HistoricoViajePage, bool>(this, "PageClosed");
 
                 // The flag tells whether the history page made a change; only then is the list
                 // fetched again.
-                if (b)
+                if (cancelado)
                 {
                     _vm.Buscar();
                 }
             });
 
-            Navigation.PushModalAsync(new HistoricoViajePage(Validar.IdRutaCliente));
+            Navigation.PushModalAsync(new HistoricoViajePage(viaje.IdRutaCliente));
 
 
 
@@ -317,7 +317,7 @@ namespace BraleDex.Views
         private static string Traducir(string clave)
         {
             // Passes a null service provider, so translation must not depend on XAML context.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = clave }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = clave }.ProvideValue(null);
         }
 
 		/// <summary>
@@ -325,16 +325,15 @@ namespace BraleDex.Views
 		/// </summary>
 		private object LoadViajeTemplate()
 		{
-			return new cj().LoadDataTemplate();
+			return new ViajeCellTemplate().LoadDataTemplate();
 		}
 
 		private object LoadFinalizadoTemplate()
 		{
-			return new cj().LoadDataTemplate();
+			return new ViajeCellTemplate().LoadDataTemplate();
 		}
 
-#pragma warning disable 1591
-		private sealed partial class cj {
+		private sealed class ViajeCellTemplate {
 			
 			/// <summary>
 			/// Builds one list cell per trip. Every binding path is resolved against the cell's
@@ -527,7 +526,7 @@ namespace BraleDex.Views
 				// The caption is translated once, when the cell is built, by calling ProvideValue
 				// directly. It won't change if the language changes while this cell is alive.
 				Span captionSpan = new Span {
-					Text = (string)((IMarkupExtension)costCaption).ProvideValue(null)
+					Text = (string)costCaption.ProvideValue(null)
 				};
 				costText.Spans.Add(captionSpan);
 				Span amountSpan = new Span();
@@ -545,6 +544,5 @@ namespace BraleDex.Views
 				return cell;
 			}
 		}
-#pragma warning restore 1591
     }
 }
