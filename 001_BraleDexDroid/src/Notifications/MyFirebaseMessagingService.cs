@@ -39,26 +39,26 @@ namespace BraleDex.Droid.Notifications
                     CreateNotification(messageTitle, messageBody, notificacion, pageToOpen, parameters);
                 }
 
-                var i = new Intent(this, typeof(NotificationMessageService));
-                i.PutExtra("pageToOpen", pageToOpen);
-                i.PutExtra("parameters", parameters);
-                i.PutExtra("title", messageTitle);
-                i.PutExtra("message", messageBody);
+                var messageIntent = new Intent(this, typeof(NotificationMessageService));
+                messageIntent.PutExtra("pageToOpen", pageToOpen);
+                messageIntent.PutExtra("parameters", parameters);
+                messageIntent.PutExtra("title", messageTitle);
+                messageIntent.PutExtra("message", messageBody);
 
-                var i2 = new Intent(this, typeof(BadgeService));
-                i2.PutExtra("pageToOpen", pageToOpen);
+                var badgeIntent = new Intent(this, typeof(BadgeService));
+                badgeIntent.PutExtra("pageToOpen", pageToOpen);
 
                 // From Android O background apps may not start plain services, so foreground
                 // starts are used and each service must call StartForeground.
-                if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.O)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
-                    this.StartForegroundService(i);
-                    this.StartForegroundService(i2);
+                    this.StartForegroundService(messageIntent);
+                    this.StartForegroundService(badgeIntent);
                 }
                 else
                 {
-                    this.StartService(i);
-                    this.StartService(i2);
+                    this.StartService(messageIntent);
+                    this.StartService(badgeIntent);
                 }
             }
         }
